@@ -1,0 +1,11 @@
+namespace BraviLor.Scripts.Models.ApiModel
+{
+    public class LocalAreaCategoryApiResultModel
+    {
+        public int Id { get; set; }
+
+        public string Name { get; set; }
+
+        public string Color { get; set; }
+    }
+}

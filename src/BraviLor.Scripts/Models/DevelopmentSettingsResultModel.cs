@@ -1,0 +1,9 @@
+namespace BraviLor.Scripts.Models.App
+{
+    public class DevelopmentSettings
+    {
+        public string Currency { get; set; }
+        public bool ShouldAvailabilityListsOpenPlotDetail { get; set; }
+        public bool IsDefaultLocalAreaToggleStatusOn { get; set; }
+    }
+}

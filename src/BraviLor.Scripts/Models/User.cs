@@ -1,0 +1,18 @@
+namespace BraviLor.Scripts.Models
+{
+    public class User
+    {
+        public string ClientEmail;
+        public string ClientName;
+        public string ClientSurname;
+        public bool IsGdprSeen;
+
+        public User()
+        {
+            ClientEmail = "";
+            ClientName = "";
+            ClientSurname = "";
+            IsGdprSeen = false;
+        }
+    }
+}
