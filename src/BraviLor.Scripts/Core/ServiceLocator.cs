@@ -43,15 +43,15 @@ namespace BraviLor.Scripts.Core
             #region Register Transients
 
             
-            IoC.Register<CacheCanvasViewModel>(isLazy: false);
-            IoC.Register<WallModeCanvasViewModel>(isLazy: false);
+            IoC.Register<CacheCanvasViewModel>(asSingleton: false);
+            IoC.Register<WallModeCanvasViewModel>(asSingleton: false);
 
-            IoC.Register<ImageContainerViewModel>(isLazy: false);
-            IoC.Register<GalleryContainerViewModel>(isLazy: false);
-            IoC.Register<VideoContainerViewModel>(isLazy: false);
-            IoC.Register<AvailabilityContainerViewModel>(isLazy: false);
-            IoC.Register<PlotDetailContainerViewModel>(isLazy: false);
-            IoC.Register<WebContainerViewModel>(isLazy: false);
+            IoC.Register<ImageContainerViewModel>(asSingleton: false);
+            IoC.Register<GalleryContainerViewModel>(asSingleton: false);
+            IoC.Register<VideoContainerViewModel>(asSingleton: false);
+            IoC.Register<AvailabilityContainerViewModel>(asSingleton: false);
+            IoC.Register<PlotDetailContainerViewModel>(asSingleton: false);
+            IoC.Register<WebContainerViewModel>(asSingleton: false);
 
 
 

@@ -39,7 +39,7 @@ namespace BraviLor.Scripts.Services
         
         private async Task<LocalArea> GetFromLocal(int developmentId)
         {
-            var data = await _fileUtility.LoadTextFromFile(developmentId + "\\" + FileName);
+            var data = await _fileUtility.LoadTextFromFile(developmentId + "/" + FileName);
             return Parse(data);
         }
 

@@ -42,7 +42,7 @@ namespace BraviLor.Scripts.Services
 
         private async Task<List<PlotContainer>> LoadFromLocal(int developmentId)
         {
-            var txt = await _fileUtility.LoadTextFromFile(developmentId + "\\" + FileName);
+            var txt = await _fileUtility.LoadTextFromFile(developmentId + "/" + FileName);
             return Parse(txt);
         }
 
