@@ -1,0 +1,80 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using BraviLor.Scripts.Core;
+using Newtonsoft.Json;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BraviLor.Tests
+{
+    // The listings API replacement (stubs/ListingsApi), started once on a free loopback port for the whole test run.
+    public static class Api
+    {
+        public const string Key1 = "RG1-7F3A-2C91", Key3 = "GRP3-9A1C-5D72";
+        private static readonly Lazy<string> Started = new(Start);
+        public static string Url => Started.Value;
+
+        private static string Start()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var dll = Path.Combine(World.Root, "stubs/ListingsApi/bin", Build, "net10.0/ListingsApi.dll");
+            var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --port {port}") { RedirectStandardOutput = true });
+            AppDomain.CurrentDomain.ProcessExit += (_, _) => process.Kill();
+            while (process.StandardOutput.ReadLine() is { } line && !line.Contains("Listening")) { }
+            return $"http://127.0.0.1:{port}/";
+        }
+
+        private static string Build => typeof(Api).Assembly.Location.Contains("/Release/") ? "Release" : "Debug";
+    }
+
+    // A fresh start of the app for each test: new folders, a settings file, empty scene, and the IoC singletons made anew.
+    public static class World
+    {
+        public static readonly string Root = FindRoot();
+        public static readonly List<string> Log = new();
+        public static string Data => Application.persistentDataPath;
+
+        public static void Fresh(int developmentId = 1, string key = Api.Key1, bool online = true, bool settings = true, string data = null)
+        {
+            PlayerLoop.Install();
+            PlayerLoop.Reset();
+            _ = ServiceLocator.Instance;
+            ((System.Collections.IDictionary)typeof(IoC).GetField("Rot", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
+            var folder = Directory.CreateTempSubdirectory("bravilor").FullName;
+            Application.persistentDataPath = data ?? Path.Combine(folder, "data");
+            Application.streamingAssetsPath = Path.Combine(folder, "StreamingAssets");
+            Directory.CreateDirectory(Application.persistentDataPath);
+            Directory.CreateDirectory(Application.streamingAssetsPath);
+            Application.internetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+            Screen.width = 1920;
+            Screen.height = 1080;
+            if (settings)
+                File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "settings.json"), JsonConvert.SerializeObject(new
+                {
+                    DevelopmentId = developmentId, ApiUrl = Api.Url, DevelopmentRegistrationKey = key
+                }));
+        }
+
+        public static void Run(Func<bool> done, float seconds = 30) => Assert.True(PlayerLoop.RunUntil(done, seconds), "timed out");
+
+        public static void Wait(float seconds)
+        {
+            var end = Time.time + seconds;
+            PlayerLoop.RunUntil(() => Time.time >= end, seconds + 5);
+        }
+
+        private static string FindRoot()
+        {
+            var dir = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "stubs"))) dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+    }
+}
