@@ -10,6 +10,10 @@ using BraviLor.Scripts.Utilities;
 
 namespace BraviLor.Scripts.Services
 {
+    public interface IGetRootDevelopmentInfoService : IService<RootDevelopmentInfo>
+    {
+    }
+
     public class GetStartupInformationService : IGetRootDevelopmentInfoService
     {
         private readonly IFileUtility _fileUtility;

@@ -5,13 +5,18 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using BraviLor.Scripts.Exceptions;
 using BraviLor.Scripts.Models.Customer;
 using BraviLor.Scripts.ViewModels;
 using Debug = System.Diagnostics.Debug;
 
 namespace BraviLor.Scripts.Services
 {
+    public interface ICustomerService
+    {
+        Task<CreateCustomerApiResult> CreateCustomer(string email, string name, string surname,
+            string developmentRegistrationKey);
+    }
+
     public class CustomersService : ICustomerService
     {
         private readonly SettingsService _settingsService;

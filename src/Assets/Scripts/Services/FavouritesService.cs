@@ -7,13 +7,20 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using BraviLor.Scripts.Exceptions;
 using BraviLor.Scripts.Models.Customer;
 using UnityEngine;
 using Debug = System.Diagnostics.Debug;
 
 namespace BraviLor.Scripts.Services
 {
+    public interface IFavouritesService
+    {
+        Task<GetCustomerFavouritesApiResult> GetCustomerFavourites(string email, string registrationKey);
+        Task<bool> AddPlotsToFavourites(string email, List<int> plotIds, string registrationKey);
+        Task<bool> RemovePlotsFromFavourites(string email, List<int> plotIds, string registrationKey);
+        Task<bool> ClearFavourites(string email, string registrationKey);
+    }
+
     public class FavouritesService : IFavouritesService
     {
         private readonly SettingsService _settingsService;

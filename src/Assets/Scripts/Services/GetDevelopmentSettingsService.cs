@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using BraviLor.Scripts.Exceptions;
 using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Models.ApiModel;
 
 namespace BraviLor.Scripts.Services
 {
+    public interface IGetDevelopmentSettingsService : IService<DevelopmentSettings>
+    {
+    }
+
     public class GetDevelopmentSettingsService : IGetDevelopmentSettingsService, IService<DevelopmentSettings>
     {
         private readonly Dictionary<int, DevelopmentSettings> _developmentSettings = new Dictionary<int, DevelopmentSettings>();

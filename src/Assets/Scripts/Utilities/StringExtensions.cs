@@ -55,7 +55,7 @@ namespace BraviLor.Scripts.Utilities
             return str + postfix;
         }
 
-        public static string MonospaceNumbers(this string str, float monospaceSize)
+        public static string MonospaceNumbers(this string str, float monospaceSize = 20f)
         {
             var openTag = $"<mspace={monospaceSize}>";
             var pattern = new Regex("\\d+");

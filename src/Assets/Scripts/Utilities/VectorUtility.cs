@@ -72,7 +72,7 @@ namespace BraviLor.Scripts.Utilities
             return v;
         }
 
-        public static Vector2 Inertia(Vector2 velocity, float timeToStop)
+        public static Vector2 Inertia(this Vector2 velocity, float timeToStop)
         {
             return timeToStop / 2f * velocity;
         }

@@ -213,6 +213,7 @@ namespace BraviLor.Scripts.ViewModels
                         IsOn = true,
                         Color = themePlotStatuse.Color
                     });
+                    StatusFilters[^1].PropertyChanged += OnFilterStatusChanged;
                 }
             }
         }

@@ -1,4 +1,3 @@
-using BraviLor.Scripts.Database;
 using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Services;
 using BraviLor.Scripts.Utilities;

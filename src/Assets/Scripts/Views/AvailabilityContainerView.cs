@@ -11,7 +11,6 @@ using BraviLor.Scripts.Models.Property;
 using BraviLor.Scripts.ViewModels;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Utility = BraviLor.Scripts.Utilities.Utility;
 
 namespace BraviLor.Scripts.Views
 {
@@ -133,7 +132,7 @@ namespace BraviLor.Scripts.Views
 
         private void OnCustomSelected(int customId)
         {
-            Plots = Plots.OrderBy(x => x.CustomFields[customId]).ToList();
+            Plots = Plots.OrderBy(x => x.CustomFields.Find(field => field.CustomFieldId == customId)?.FieldValue).ToList();
             LoadPlots();
         }
 
@@ -142,7 +141,7 @@ namespace BraviLor.Scripts.Views
             switch (obj)
             {
                 case PlotListingPropertyType.Area:
-                    Plots = Plots.OrderBy(x => x.Location).ToList();
+                    Plots = Plots.OrderBy(x => x.Type.Area).ToList();
                     LoadPlots();
                     break;
                 case PlotListingPropertyType.Description:
@@ -150,7 +149,7 @@ namespace BraviLor.Scripts.Views
                     LoadPlots();
                     break;
                 case PlotListingPropertyType.Floor:
-                    Plots = Plots.OrderBy(x => x.Price).ToList();
+                    Plots = Plots.OrderBy(x => x.StoreyCount).ToList();
                     LoadPlots();
                     break;
                 case PlotListingPropertyType.Location:

@@ -1,5 +1,3 @@
-using World;
-
 namespace BraviLor.Scripts.Models.ApiModel
 {
     public class PlotListingSettingsResultModel

@@ -1,5 +1,4 @@
 using BraviLor.Scripts.Models.App;
-using World;
 
 namespace BraviLor.Scripts.Models.ApiModel
 {

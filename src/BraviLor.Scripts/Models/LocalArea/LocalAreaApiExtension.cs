@@ -5,8 +5,6 @@ using BraviLor.Scripts.Models.App;
 using BraviLor.Scripts.Models.ApiModel;
 using BraviLor.Scripts.Models.LocalArea;
 using BraviLor.Scripts.Models.Property;
-using BraviLor.Scripts.Models.Siteplan;
-using BraviLor.Scripts.Models.ThreeD;
 using UnityEngine.Networking;
 using PlotType = BraviLor.Scripts.Models.Property.PlotType;
 

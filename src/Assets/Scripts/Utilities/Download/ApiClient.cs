@@ -12,6 +12,17 @@ using UnityEngine;
 
 namespace BraviLor.Scripts.Utilities.Download
 {
+    public interface IApiClient
+    {
+        UniTask<bool> Authenticate(int attempts, float intervalSeconds);
+        UniTask<string> Request(string requestUri);
+        UniTask<HttpResponseMessage> Post(string requestUri, StringContent content);
+        UniTask<List<DownloadItem>> GetAssetSizes(List<DownloadItem> downloadItems,
+            System.Threading.CancellationToken cancellationToken);
+        UniTask<DownloadResult> DownloadAsset(DownloadItem downloadItem, IProgress<DownloadItem> progress,
+            System.Threading.CancellationToken cancellationToken);
+    }
+
     public class ApiClient : IApiClient
     {
         private readonly ApplicationViewModel _appViewModel;

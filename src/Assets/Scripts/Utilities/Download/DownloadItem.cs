@@ -14,7 +14,7 @@ namespace BraviLor.Scripts.Utilities.Download
 
         public long Size { get; set; }
 
-        public DownloadItem(CachedAsset cachedAsset, string path, long size)
+        public DownloadItem(CachedAsset cachedAsset, string path, long size = 0)
         {
             Size = size;
             this.cachedAsset = cachedAsset;

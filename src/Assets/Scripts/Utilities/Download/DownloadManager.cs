@@ -9,6 +9,12 @@ using UnityEngine;
 
 namespace BraviLor.Scripts.Utilities.Download
 {
+    public interface IDownloadManager
+    {
+        UniTask<bool> TryDownload(List<DownloadItem> downloadItems, IProgress<DownloadStatus> progress,
+            int maxAttempts, int attemptIntervalSeconds, CancellationToken cancellationToken);
+    }
+
     public struct DownloadStatus
     {
         public float Progress;

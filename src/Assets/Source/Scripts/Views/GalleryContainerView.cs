@@ -69,7 +69,7 @@ namespace BraviLor.Scripts.Views
             {
                 GalleryThumbnailViewModel thumbnailViewModel = new GalleryThumbnailViewModel(
                     navigationItem.Asset,
-                    name: navigationItem.Name);
+                    null, navigationItem.Name);
                 
                 _thumbnailViewModels.Add(thumbnailViewModel);
             }
@@ -88,7 +88,7 @@ namespace BraviLor.Scripts.Views
                 if (!url.IsImage())
                     continue;
                 
-                Texture2D texture = await url.LoadTexture(cancellationToken);
+                Texture2D texture = await FileUtility.LoadTexture(url, cancellationToken);
 
                 if (cancellationToken.IsCancellationRequested)
                 {

@@ -5,7 +5,6 @@ using DG.Tweening;
 using BraviLor.Scripts.Models.App;
 using BraviLor.Scripts.Models.ApiModel;
 using BraviLor.Scripts.Models.Property;
-using BraviLor.Scripts.Models.User;
 using BraviLor.Scripts.Views;
 using BraviLor.Scripts.Views.Navigation;
 using TMPro;

@@ -9,6 +9,10 @@ using BraviLor.Scripts.Models.Property;
 
 namespace BraviLor.Scripts.Services
 {
+    public interface IGetGalleriesService : IService<List<Gallery>>
+    {
+    }
+
     public class GetGalleriesService : IGetGalleriesService
     {
         private readonly IFileUtility _fileUtility;

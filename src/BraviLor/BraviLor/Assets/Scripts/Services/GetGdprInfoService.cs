@@ -7,6 +7,10 @@ using BraviLor.Scripts.Models;
 
 namespace BraviLor.Scripts.Services
 {
+    public interface IGdprInfoService : IService<GdprInfo>
+    {
+    }
+
     public class GetGdprInfoService : IGdprInfoService
     {
         private readonly IFileUtility _fileUtility;

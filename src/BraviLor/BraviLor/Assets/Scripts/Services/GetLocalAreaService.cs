@@ -8,6 +8,10 @@ using BraviLor.Scripts.Models.LocalArea;
 
 namespace BraviLor.Scripts.Services
 {
+    public interface IGetLocalAreaService : IService<LocalArea>
+    {
+    }
+
     public class GetLocalAreaService : IGetLocalAreaService
     {
         private readonly IFileUtility _fileUtility;

@@ -9,6 +9,10 @@ using Debug = UnityEngine.Debug;
 
 namespace BraviLor.Scripts.Services
 {
+    public interface IGetMenuItemsService : IService<NavigationItem>
+    {
+    }
+
     public class GetMenuItemsService : IGetMenuItemsService
     {
         private readonly IFileUtility _fileUtility;

@@ -11,6 +11,9 @@ using Debug = UnityEngine.Debug;
 
 namespace BraviLor.Scripts.Services
 {
+    public interface IGetPlotListingSettingsService : IService<System.Collections.Generic.List<PlotListingSettings>>
+    {
+    }
     
     public class GetPlotListingSettingsService : IGetPlotListingSettingsService
     {

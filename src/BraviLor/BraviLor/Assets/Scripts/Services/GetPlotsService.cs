@@ -9,6 +9,10 @@ using BraviLor.Scripts.Models.Property;
 
 namespace BraviLor.Scripts.Services
 {
+    public interface IGetPlotsService : IService<List<Plot>>
+    {
+    }
+
     public class GetPlotsService : IGetPlotsService
     {
         private readonly IFileUtility _fileUtility;

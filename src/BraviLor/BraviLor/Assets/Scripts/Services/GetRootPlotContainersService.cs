@@ -10,6 +10,10 @@ using BraviLor.Scripts.Models.Property;
 
 namespace BraviLor.Scripts.Services
 {
+    public interface IGetRootPlotContainersService : IService<List<PlotContainer>>
+    {
+    }
+
     public class GetRootPlotContainersServiceService : IGetRootPlotContainersService
     {
         private readonly IFileUtility _fileUtility;

@@ -1,0 +1,6 @@
+namespace BraviLor.Scripts.Models.ApiModel
+{
+    public enum EnmGalleryPresentationMode
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace BraviLor.Scripts.Models
+{
+    public enum DevelopmentType
+    {
+        Development,
+        DevelopmentGroup
+    }
+}

@@ -1,0 +1,10 @@
+namespace BraviLor.Scripts.Models.Property
+{
+    public enum PlotContainerTypes
+    {
+        Siteplan,
+        Block,
+        BlockFloor,
+        Masterplan
+    }
+}

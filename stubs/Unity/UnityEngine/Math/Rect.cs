@@ -1,0 +1,52 @@
+// Stand-in for Unity's UnityEngine.Rect and Bounds (stubs/Unity): plain, only the members BraviLor calls.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Rect : IEquatable<Rect>
+    {
+        public float x, y, width, height;
+        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
+
+        public Vector2 position { get => new(x, y); set { x = value.x; y = value.y; } }
+        public Vector2 size { get => new(width, height); set { width = value.x; height = value.y; } }
+        public Vector2 center => new(x + width / 2f, y + height / 2f);
+        public float xMin => Math.Min(x, x + width);
+        public float yMin => Math.Min(y, y + height);
+        public float xMax => Math.Max(x, x + width);
+        public float yMax => Math.Max(y, y + height);
+
+        public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
+        public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
+
+        public static bool operator ==(Rect a, Rect b) => a.Equals(b);
+        public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
+        public bool Equals(Rect o) => x.Equals(o.x) && y.Equals(o.y) && width.Equals(o.width) && height.Equals(o.height);
+        public override bool Equals(object o) => o is Rect r && Equals(r);
+        public override int GetHashCode() => HashCode.Combine(x, y, width, height);
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+    }
+
+    [Serializable]
+    public struct Bounds
+    {
+        public Vector3 center, extents;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
+
+        public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
+
+        public void Encapsulate(Vector3 p)
+        {
+            Vector3 lo = Vector3.Min(min, p), hi = Vector3.Max(max, p);
+            extents = (hi - lo) * 0.5f;
+            center = lo + extents;
+        }
+
+        public override string ToString() => $"Center: {center}, Extents: {extents}";
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for Unity's UnityEngine.Collider2D and CircleCollider2D (stubs/Unity): keep the values set on them.
+namespace UnityEngine
+{
+    public class Collider2D : Behaviour
+    {
+        public Vector2 offset { get; set; }
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+    }
+}
