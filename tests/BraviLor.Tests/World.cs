@@ -41,7 +41,7 @@ namespace BraviLor.Tests
         public static readonly List<string> Log = new();
         public static string Data => Application.persistentDataPath;
 
-        public static void Fresh(int developmentId = 1, string key = Api.Key1, bool online = true, bool settings = true, string data = null)
+        public static void Fresh(int developmentId = 1, string key = Api.Key1, bool online = true, bool settings = true, string data = null, string apiUrl = null)
         {
             PlayerLoop.Install();
             PlayerLoop.Reset();
@@ -58,11 +58,23 @@ namespace BraviLor.Tests
             if (settings)
                 File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "settings.json"), JsonConvert.SerializeObject(new
                 {
-                    DevelopmentId = developmentId, ApiUrl = Api.Url, DevelopmentRegistrationKey = key
+                    DevelopmentId = developmentId, ApiUrl = apiUrl ?? Api.Url, DevelopmentRegistrationKey = key
                 }));
         }
 
         public static void Run(Func<bool> done, float seconds = 30) => Assert.True(PlayerLoop.RunUntil(done, seconds), "timed out");
+
+        public static T Await<T>(Cysharp.Threading.Tasks.UniTask<T> task, float seconds = 120)
+        {
+            async Task<T> AsTask() => await task;
+            return Await(AsTask(), seconds);
+        }
+
+        public static T Await<T>(Task<T> task, float seconds = 120)
+        {
+            Run(() => task.IsCompleted, seconds);
+            return task.Result;
+        }
 
         public static void Wait(float seconds)
         {
