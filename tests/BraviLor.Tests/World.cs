@@ -62,6 +62,13 @@ namespace BraviLor.Tests
                 }));
         }
 
+        // A fresh start that has run the cache screen's Init to its end, as the app does before the wall mode screen.
+        public static void Started(int developmentId = 1, string key = Api.Key1)
+        {
+            Fresh(developmentId, key);
+            Assert.True(Await(IoC.Resolve<BraviLor.Scripts.ViewModels.CacheCanvasViewModel>().Init()));
+        }
+
         public static void Run(Func<bool> done, float seconds = 30) => Assert.True(PlayerLoop.RunUntil(done, seconds), "timed out");
 
         public static T Await<T>(Cysharp.Threading.Tasks.UniTask<T> task, float seconds = 120)
