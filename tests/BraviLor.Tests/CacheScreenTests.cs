@@ -47,6 +47,7 @@ namespace BraviLor.Tests
                 if (name == nameof(vm.StatusDescription)) descriptions.Add(vm.StatusDescription);
             };
             Assert.True(World.Await(vm.Init()));
+            World.Wait(0.1f);
             Assert.True(completed);
             var steps = new[] { "Getting Startup Information", "Getting Development Settings for", "Getting Theme for", "Getting Menu Data for",
                 "Getting Plots for", "Getting Root Plot Containers for", "Getting Galleries for", "Getting Plot Listing Settings for",

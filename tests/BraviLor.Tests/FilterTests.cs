@@ -10,7 +10,9 @@ namespace BraviLor.Tests
     {
         private static FilterViewModel StartedFilter()
         {
-            var filter = StartedFilter();
+            World.Started();
+            var filter = IoC.Resolve<FilterViewModel>();
+            World.Run(() => filter.StatusFilters is { Count: > 0 });
             return filter;
         }
 

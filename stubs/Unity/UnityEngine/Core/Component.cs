@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        internal override string Name { get => gameObject?.name ?? ""; set { if (gameObject is not null) gameObject.name = value; } }
+        internal override string NameImpl { get => gameObject?.name ?? ""; set { if (gameObject is not null) gameObject.name = value; } }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);

@@ -11,8 +11,8 @@ namespace UnityEngine
     {
         string _name;
         internal bool destroyed;
-        internal virtual string Name { get => _name ?? ""; set => _name = value; }
-        public string name { get => Name; set => Name = value; }
+        internal virtual string NameImpl { get => _name ?? ""; set => _name = value; }
+        public string name { get => NameImpl; set => NameImpl = value; }
 
         internal static bool Alive(Object o) => o is not null && !o.destroyed;
         public static implicit operator bool(Object o) => Alive(o);
