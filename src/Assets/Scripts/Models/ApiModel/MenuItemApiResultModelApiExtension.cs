@@ -16,6 +16,7 @@ namespace BraviLor.Scripts.Models.ApiModel
             navigationItem.Type = (NavigationItemType)Enum.Parse(typeof(NavigationItemType), model.Type.ToString());
             navigationItem.MappedItemId = model.MappedItemId.GetValueOrDefault();
             navigationItem.IsHomeView = model.IsTabletHomeView;
+            navigationItem.Order = model.Order;
             navigationItem.SubNodes = new List<NavigationItem>();
 
             if (navigationItem.Type == NavigationItemType.Folder)
