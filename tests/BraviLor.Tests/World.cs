@@ -69,6 +69,27 @@ namespace BraviLor.Tests
             Assert.True(Await(IoC.Resolve<BraviLor.Scripts.ViewModels.CacheCanvasViewModel>().Init()));
         }
 
+        // The app as the player starts it: the scene built, the cache screen run to its end and faded into the wall mode screen.
+        public static BraviLor.Player.SceneObjects WallMode(bool circularMenu = false, int developmentId = 1, string key = Api.Key1)
+        {
+            Fresh(developmentId, key);
+            var scene = BraviLor.Player.Scene.Build(circularMenu);
+            Run(() => UnityEngine.Object.FindObjectOfType<BraviLor.Scripts.Views.CacheCanvasView>() == null
+                      && UnityEngine.Object.FindObjectOfType<BraviLor.Scripts.Views.WallModeCanvasView>() != null, 60);
+            Wait(0.5f);
+            return scene;
+        }
+
+        public static BraviLor.Player.Shown Shown(string label) => BraviLor.Player.Display.Find(label);
+
+        public static void Tap(string label)
+        {
+            var shown = Shown(label);
+            Assert.True(shown != null, "nothing shown matches " + label);
+            BraviLor.Player.Touch.Tap(shown.Centre);
+            Wait(0.5f);
+        }
+
         public static void Run(Func<bool> done, float seconds = 30) => Assert.True(PlayerLoop.RunUntil(done, seconds), "timed out");
 
         public static T Await<T>(Cysharp.Threading.Tasks.UniTask<T> task, float seconds = 120)
