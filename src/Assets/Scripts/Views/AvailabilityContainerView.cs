@@ -22,7 +22,8 @@ namespace BraviLor.Scripts.Views
         [SerializeField] private RectTransform content;
 
         private readonly List<AvailabilityItemView> _activeItems = new();
-        public List<Plot> Plots { get; set; } = new();
+        private List<Plot> _plots = new();
+        public List<Plot> Plots { get => _plots; set { _plots = value; LoadPlots(); } }
         public List<PlotListingSettings> PlotListingSettingsList { get; set; } = new();
 
         private Dictionary<PlotListingPropertyType, float> _plotPropertySize;
@@ -141,7 +142,7 @@ namespace BraviLor.Scripts.Views
             switch (obj)
             {
                 case PlotListingPropertyType.Area:
-                    Plots = Plots.OrderBy(x => x.Type.Area).ToList();
+                    Plots = Plots.OrderBy(x => float.TryParse(x.Type.Area, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var area) ? area : 0).ToList();
                     LoadPlots();
                     break;
                 case PlotListingPropertyType.Description:

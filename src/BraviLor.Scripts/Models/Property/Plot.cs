@@ -105,7 +105,7 @@ namespace BraviLor.Scripts.Models.Property
                 {
                     if (parent.Type == PlotContainerTypes.BlockFloor)
                     {
-                        return Parent.FloorNumber.ToString();
+                        return parent.FloorNumber.ToString();
                     }
 
                     parent = parent.Parent;
@@ -123,7 +123,7 @@ namespace BraviLor.Scripts.Models.Property
                 {
                     if (parent.Type == PlotContainerTypes.BlockFloor)
                     {
-                        return Parent.Name;
+                        return parent.Name;
                     }
 
                     parent = parent.Parent;

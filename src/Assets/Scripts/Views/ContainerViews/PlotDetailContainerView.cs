@@ -171,7 +171,7 @@ namespace BraviLor.Scripts.Views
 
         private void InstantiateDimensionTexts()
         {
-            for (var i = 0; i < Plot.Type.Dimensions.Count; i++)
+            for (var i = 0; i < Plot.Type.Dimensions.Count(d => !d.IsTotal); i++)
             {
                 var row = Instantiate(dimensionRowPrefab, dimensionsContainer).GetComponent<PlotDetailDimensionRow>();
                 if (i % 2 != 0) row.background.color = Color.clear;
@@ -189,7 +189,7 @@ namespace BraviLor.Scripts.Views
 
         private void SetDimensionTexts()
         {
-            var dimensions = Plot.Type.Dimensions.OrderBy(d => d.Order).ToList();
+            var dimensions = Plot.Type.Dimensions.Where(d => !d.IsTotal).OrderBy(d => d.Order).ToList();
             for (var i = 0; i < _dimensionRows.Count; i++)
             {
                 var dimension = dimensions[i];

@@ -46,6 +46,7 @@ public class AvailabilityItemView : EnhancedScrollerCellView, IPointerClickHandl
         SetColumnText(PlotListingPropertyType.Area, plot.Type.Area);
         SetColumnText(PlotListingPropertyType.Location, plot.Location);
 
+        foreach (var column in _customs.Values) column.text = "";
         foreach (var field in plot.CustomFields)
         {
             SetColumnText(field.CustomFieldId, field.FieldValue);
