@@ -31,7 +31,7 @@ namespace BraviLor.Scripts.Views.Navigation.List
         
         private readonly List<FloatingListNavigationItem> _freeNavigationItemViews = new List<FloatingListNavigationItem>();
 
-        protected override Vector2 Size => NavigationLevel == NavigationLevel.Closed ? mainButton.RectTransform.sizeDelta : mainButton.RectTransform.sizeDelta + new Vector2(properties.ItemProperties.itemSize.x, properties.ItemProperties.itemSize.y * _navigationItemViews.Count);
+        protected override Vector2 Size => NavigationLevel == NavigationLevel.Closed ? mainButton.RectTransform.sizeDelta : mainButton.RectTransform.sizeDelta + new Vector2(properties.contentSpacing + properties.ItemProperties.itemSize.x, properties.ItemProperties.itemSize.y * _navigationItemViews.Count);
         protected override Vector2 Position
         {
             get => _rectTransform.anchoredPosition;

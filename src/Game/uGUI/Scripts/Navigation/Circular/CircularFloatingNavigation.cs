@@ -172,7 +172,7 @@ public class CircularFloatingNavigation : FloatingNavigationBase
         {
             mainButton.OnPointerDown(null);
         }
-        else
+        else if (NavigationLevel != NavigationLevel.Closed)
         {
             var dir = inputScreenPosition - center;
             var angle = 360f / _angleList.Length;
@@ -184,7 +184,7 @@ public class CircularFloatingNavigation : FloatingNavigationBase
                 for (int i = 0; i < _angleList.Length; i++)
                 {
                     var rot = _angleList[i] - inputAngle;
-                    if (rot >= 0 && rot <= angle)
+                    if (rot > 0 && rot <= angle)
                     {
                         _activeItems[i].Select(true);
                     }
