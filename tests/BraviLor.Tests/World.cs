@@ -45,6 +45,9 @@ namespace BraviLor.Tests
         {
             PlayerLoop.Install();
             PlayerLoop.Reset();
+            // Lean Touch's events are static, as in Unity: the touch managers and menus of earlier tests' scenes would still hear them.
+            foreach (var e in new[] { "OnFingerDown", "OnFingerUp", "OnFingerTap", "OnGesture" })
+                typeof(Lean.Touch.LeanTouch).GetField(e, BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
             _ = ServiceLocator.Instance;
             ((System.Collections.IDictionary)typeof(IoC).GetField("Rot", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
             var folder = Directory.CreateTempSubdirectory("bravilor").FullName;
@@ -104,10 +107,12 @@ namespace BraviLor.Tests
             return task.Result;
         }
 
+        // Frame time runs faster than the clock; real work (files, the API) gets at least a fifth of the wait in real time.
         public static void Wait(float seconds)
         {
             var end = Time.time + seconds;
-            PlayerLoop.RunUntil(() => Time.time >= end, seconds + 5);
+            var clock = Stopwatch.StartNew();
+            PlayerLoop.RunUntil(() => Time.time >= end && clock.Elapsed.TotalSeconds >= seconds / 5, seconds + 5);
         }
 
         private static string FindRoot()

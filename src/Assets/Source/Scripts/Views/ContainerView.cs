@@ -423,6 +423,7 @@ namespace BraviLor.Scripts.Views
                 await AnimateToAngle(RectTransformUtilityExtension.SnapAngle(Angle), duration, rotationCancellation, Ease.InOutCirc);
                 if (rotationCancellation.IsCancellationRequested) return;
                 PivotPoint = Vector2.zero;
+                await ConstrainPosition(Position, 0.1f);
             }
         }
 

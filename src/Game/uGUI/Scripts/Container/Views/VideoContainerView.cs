@@ -79,7 +79,7 @@ public class VideoContainerView : ContainerView
     private void OnMetaDataReady()
     {
         var newSize = VectorUtility.FitY(VideoResolution, 400f, 600f);
-        var newPosition = VectorUtility.ClampPosition(Position, newSize, Vector2.zero, VectorUtility.ScreenSize);
+        var newPosition = VectorUtility.ClampPosition(Position, newSize, Vector2.zero, VectorUtility.ScreenSize) + newSize * 0.5f;
         
         OpenContainer(newSize, newPosition).Forget();
 
