@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using RenderHeads.Media.AVProVideo;
 using Shapes;
 using TMPro;
@@ -83,7 +84,7 @@ namespace BraviLor.Player
             switch (c)
             {
                 case TMP_Text x when x.enabled && !string.IsNullOrEmpty(x.text):
-                    s.Kind = "text"; s.Text = x.text; s.Colour = x.color; break;
+                    s.Kind = "text"; s.Text = Regex.Replace(x.text, "<[^<>]*>", ""); s.Colour = x.color; break; // the rich text tags as shown
                 case Text x when x.enabled && !string.IsNullOrEmpty(x.text):
                     s.Kind = "text"; s.Text = x.text; s.Colour = x.color; break;
                 case RawImage x when x.enabled:

@@ -76,7 +76,7 @@ namespace BraviLor.Tests
             World.Tap("2");
 
             Assert.Equal(("Plot 2", "£329,950", "£65,990 - HELP TO BUY"), (Detail("Title"), Detail("Price"), Detail("HelpToBuyPrice")));
-            Assert.Equal("The Ashby" + Sep + "3 bedroom semi-detached house", Detail("Subtitle"));
+            Assert.Equal("The Ashby / 3 bedroom semi-detached house", Detail("Subtitle"));
             Assert.Equal("Dimensions are approximate and may vary.", Detail("Disclaimer"));
             Assert.Empty(Texts("/Key"));
 
