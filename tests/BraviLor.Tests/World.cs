@@ -43,6 +43,8 @@ namespace BraviLor.Tests
 
         public static void Fresh(int developmentId = 1, string key = Api.Key1, bool online = true, bool settings = true, string data = null, string apiUrl = null)
         {
+            // The test's own thread runs the frames and blocks a pool thread; file and HTTP completions must not queue behind it.
+            ThreadPool.SetMinThreads(16, 16);
             PlayerLoop.Install();
             PlayerLoop.Reset();
             // Lean Touch's events are static, as in Unity: the touch managers and menus of earlier tests' scenes would still hear them.
