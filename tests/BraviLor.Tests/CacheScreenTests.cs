@@ -22,14 +22,21 @@ namespace BraviLor.Tests
         private static string Cache(int id, string file) => Path.Combine(World.Data, id.ToString(), "ServiceCache", file);
 
         [Fact]
-        public void MissingSettingsFileIsWrittenWithDefaultsAndTheStartStops()
+        public void MissingSettingsFileIsWrittenWithDefaultsABrokenOneIsKeptAndTheStartStops()
         {
             World.Fresh(settings: false);
             var (ok, _, vm) = Start();
+            var file = Path.Combine(UnityEngine.Application.streamingAssetsPath, "settings.json");
             Assert.False(ok);
             Assert.Equal("Could not find the settings file.", vm.StatusMessage);
             Assert.StartsWith("A default settings file has been created for you.", vm.StatusDescription);
-            Assert.Contains("\"ApiUrl\"", File.ReadAllText(Path.Combine(UnityEngine.Application.streamingAssetsPath, "settings.json")));
+            Assert.Contains("\"ApiUrl\"", File.ReadAllText(file));
+
+            const string broken = "{\"ApiUrl\": \"http://127.0.0.1";
+            File.WriteAllText(file, broken);
+            (ok, _, vm) = Start();
+            Assert.False(ok);
+            Assert.Equal(("Could not load the settings file.", broken), (vm.StatusMessage, File.ReadAllText(file)));
         }
 
         [Fact]

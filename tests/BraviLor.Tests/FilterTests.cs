@@ -45,7 +45,7 @@ namespace BraviLor.Tests
             var containers = World.Await(IoC.Resolve<IGetRootPlotContainersService>().Get(IoC.Resolve<ApplicationViewModel>().ActiveDevelopmentInfo));
             var site = containers.Single();
             Assert.True(site.IsInFilterBoundary);
-            Assert.False(site.SubPlotContainers.Single().IsInFilterBoundary);
+            Assert.True(site.SubPlotContainers.Single().IsInFilterBoundary);
         }
 
         [Fact]

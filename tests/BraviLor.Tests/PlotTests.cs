@@ -56,15 +56,15 @@ namespace BraviLor.Tests
 
             Assert.Equal(new[] { "Plot", "House Type", "Description", "Location", "Area (sq.m)", "Parking", "Price" }, headers.Select(h => h.Text));
             Assert.Equal(new[] { 96d, 192, 240, 144, 120, 168, 240 }, headers.Select(h => Math.Round(h.Rect.width)));
-            Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7", "8" }, rows.Select(r => r[0].Text));
+            Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7" }, rows.Select(r => r[0].Text));
             Assert.Equal(new[] { "5", "Apartment A", "1 bedroom apartment", "Block A", "51", "Allocated", "£185,000" }, rows[4].Select(c => c.Text));
             Assert.All(rows.SelectMany(r => r), c => Assert.Contains(headers, h => Math.Abs(h.Rect.xMin - c.Rect.xMin) + Math.Abs(h.Rect.xMax - c.Rect.xMax) < 1));
             Assert.Equal(4, Display.Visible().Count(s => s.Path.EndsWith("PlotRow") && s.Kind == "image"));
 
             World.Tap("Price");
-            Assert.Equal(new[] { "6", "5", "7", "8", "1", "2", "3", "4" }, Numbers());
+            Assert.Equal(new[] { "6", "5", "7", "1", "2", "3", "4" }, Numbers());
             World.Tap("Parking");
-            Assert.Equal(new[] { "1", "6", "5", "8", "3", "4", "2", "7" }, Numbers());
+            Assert.Equal(new[] { "1", "6", "5", "3", "4", "2", "7" }, Numbers());
             World.Tap("5");
             Assert.Equal("Plot 5", Detail("Title"));
         }
@@ -232,11 +232,11 @@ namespace BraviLor.Tests
         {
             OpenList();
             World.Tap("Area (sq.m)");
-            Assert.Equal(new[] { "5", "7", "6", "8", "1", "2", "3", "4" }, Numbers());
+            Assert.Equal(new[] { "5", "7", "6", "1", "2", "3", "4" }, Numbers());
 
             AvailabilityHeaderView.OnSelected(PlotListingPropertyType.Floor);
             World.Wait(0.5f);
-            Assert.Equal(new[] { "5", "6", "7", "8", "1", "2", "3", "4" }, Numbers());
+            Assert.Equal(new[] { "5", "6", "7", "1", "2", "3", "4" }, Numbers());
         }
 
         [Fact]

@@ -167,6 +167,7 @@ namespace BraviLor.Scripts.ViewModels
                 StatusMessage = "Could not load the settings file.";
                 StatusDescription = "Please check the validity of the settings file, and try again.";
                 UnityEngine.Debug.LogError(e);
+                return false;
             }
 
             await _settingsService.SaveSettings();

@@ -139,6 +139,7 @@ namespace BraviLor.Scripts.ViewModels
             PlotContainers = await _rootPlotContainersService.Get(_appViewModel.RootDevelopmentInfo);
             CalculatePriceAndBedroomLimits();
             await FillStatusFiltersArray();
+            CheckContainersAreInFilterBoundary();
         }
 
         public void CalculatePriceAndBedroomLimits()

@@ -6,7 +6,7 @@ namespace BraviLor.Scripts.Models.Property
         public string Number { get; set; }
 
         public string Name { get; set; }
-        public bool IsInFilterBoundary { get; set; }
+        public bool IsInFilterBoundary { get => _isInFilterBoundary; set => _isInFilterBoundary = value; }
 
         private bool _isInFilterBoundary = true;
     }
