@@ -82,7 +82,10 @@ namespace BraviLor.Tests
 
             Assert.All(Object.FindObjectsOfType<VideoContainerView>(), v =>
             {
-                Assert.Equal((1067f, 600f), (On(v).width, On(v).height));
+                // tour.mp4's track header declares 1440 x 1080; fitted to a height of 600 that is 800 x 600.
+                var info = v.GetComponentInChildren<MediaPlayer>().Info;
+                Assert.Equal((1440, 1080), (info.GetVideoWidth(), info.GetVideoHeight()));
+                Assert.Equal((800f, 600f), (On(v).width, On(v).height));
                 OnScreen(On(v));
             });
             var view = One<VideoContainerView>();

@@ -1,7 +1,11 @@
 // Stand-in for RenderHeads AVPro Video (RenderHeads.Media.AVProVideo): no video is decoded. A MediaPlayer keeps its path, play state and volume;
 // in the frame after OpenMedia (its Update) it raises MetaDataReady and ReadyToPlay (or Error/LoadFailed for a missing file), then Started and
-// FirstFrameReady when it plays. The video size is the stand-in setting VideoWidth x VideoHeight (default 1920 x 1080), set on the player or its prefab.
+// FirstFrameReady when it plays. The video size is the file's own, read from its header (the first QuickTime track header with a size) with
+// MetadataExtractor; a file with none raises Error/DecodeFailed, and a URL is not read (size 0 x 0).
 using System.IO;
+using System.Linq;
+using MetadataExtractor;
+using MetadataExtractor.Formats.QuickTime;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -46,6 +50,7 @@ namespace RenderHeads.Media.AVProVideo
         internal readonly MediaPlayerEvent Events = new();
         internal MediaPath Path;
         bool _opening, _autoPlay, _ready, _playing, _started;
+        int _width, _height;
         float _volume = 1f;
 
         internal BaseMediaPlayer(MediaPlayer owner) => Owner = owner;
@@ -54,6 +59,7 @@ namespace RenderHeads.Media.AVProVideo
         {
             Path = path; _opening = true; _autoPlay = autoPlay;
             _ready = _playing = _started = false;
+            _width = _height = 0;
         }
 
         public bool CanPlay() => _ready;
@@ -63,8 +69,8 @@ namespace RenderHeads.Media.AVProVideo
         public void Pause() { _playing = false; _autoPlay = false; }
         public void SetVolume(float volume) => _volume = Mathf.Clamp01(volume);
         public float GetVolume() => _volume;
-        public int GetVideoWidth() => _ready ? Owner.VideoWidth : 0;
-        public int GetVideoHeight() => _ready ? Owner.VideoHeight : 0;
+        public int GetVideoWidth() => _ready ? _width : 0;
+        public int GetVideoHeight() => _ready ? _height : 0;
 
         internal void Update()
         {
@@ -72,6 +78,7 @@ namespace RenderHeads.Media.AVProVideo
             {
                 _opening = false;
                 if (!Path.Path.Contains("://") && !File.Exists(Path.Path)) { Raise(MediaPlayerEvent.EventType.Error, ErrorCode.LoadFailed); return; }
+                if (!Path.Path.Contains("://") && !ReadSize(Path.Path)) { Raise(MediaPlayerEvent.EventType.Error, ErrorCode.DecodeFailed); return; }
                 _ready = true;
                 Raise(MediaPlayerEvent.EventType.MetaDataReady);
                 Raise(MediaPlayerEvent.EventType.ReadyToPlay);
@@ -85,13 +92,25 @@ namespace RenderHeads.Media.AVProVideo
             }
         }
 
+        bool ReadSize(string path)
+        {
+            try
+            {
+                var track = ImageMetadataReader.ReadMetadata(path).OfType<QuickTimeTrackHeaderDirectory>()
+                    .FirstOrDefault(d => d.TryGetInt32(QuickTimeTrackHeaderDirectory.TagWidth, out var width) && width > 0);
+                if (track == null) return false;
+                _width = track.GetInt32(QuickTimeTrackHeaderDirectory.TagWidth);
+                _height = track.GetInt32(QuickTimeTrackHeaderDirectory.TagHeight);
+                return true;
+            }
+            catch (ImageProcessingException) { return false; }
+        }
+
         void Raise(MediaPlayerEvent.EventType type, ErrorCode error = ErrorCode.None) => Events.Invoke(Owner, type, error);
     }
 
     public class MediaPlayer : MonoBehaviour
     {
-        public int VideoWidth = 1920, VideoHeight = 1080;
-
         BaseMediaPlayer _player;
         // Made per instance (a clone's copied reference belongs to its original).
         BaseMediaPlayer Player => _player != null && ReferenceEquals(_player.Owner, this) ? _player : _player = new BaseMediaPlayer(this);
