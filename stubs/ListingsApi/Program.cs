@@ -41,10 +41,6 @@ builder.Logging.SetMinimumLevel(LogLevel.Warning);
 builder.WebHost.UseUrls(baseUrl);
 var app = builder.Build();
 
-app.MapGet("/", () => Results.Content("<html><body><h1>Listings API stand-in</h1><ul>" +
-    string.Concat(keys.Keys.Order().Select(id => $"<li>{id}: {Str(Read(id, "startup")["name"])}</li>")) +
-    "</ul></body></html>", "text/html"));
-
 // The data sets, as the files hold them; "{api}" in a file stands for this server's URL (asset and web URLs).
 app.MapGet("/api/v1/{set}/{id:int}/{**rest}", (HttpContext ctx, string set, int id, string rest) =>
 {

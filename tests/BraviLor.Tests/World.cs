@@ -38,7 +38,6 @@ namespace BraviLor.Tests
     public static class World
     {
         public static readonly string Root = FindRoot();
-        public static readonly List<string> Log = new();
         public static string Data => Application.persistentDataPath;
 
         public static void Fresh(int developmentId = 1, string key = Api.Key1, bool online = true, bool settings = true, string data = null, string apiUrl = null)

@@ -16,10 +16,6 @@ namespace EnhancedUI.EnhancedScroller
     public class EnhancedScrollerCellView : MonoBehaviour
     {
         public string cellIdentifier;
-        [System.NonSerialized] public int cellIndex;
-        [System.NonSerialized] public int dataIndex;
-        [System.NonSerialized] public bool active;
-        public virtual void RefreshCellView() { }
     }
 
     public class EnhancedScroller : MonoBehaviour
@@ -27,7 +23,6 @@ namespace EnhancedUI.EnhancedScroller
         public enum ScrollDirectionEnum { Vertical, Horizontal }
         public ScrollDirectionEnum scrollDirection;
         public float spacing;
-        public RectOffset padding;
 
         private IEnhancedScrollerDelegate _delegate;
         private readonly List<EnhancedScrollerCellView> _activeCellViews = new List<EnhancedScrollerCellView>();
@@ -40,7 +35,6 @@ namespace EnhancedUI.EnhancedScroller
         }
 
         public ScrollRect ScrollRect => GetComponent<ScrollRect>();
-        public int NumberOfCells => _delegate?.GetNumberOfCells(this) ?? 0;
 
         RectTransform Container
         {
@@ -69,7 +63,6 @@ namespace EnhancedUI.EnhancedScroller
             foreach (var c in _activeCellViews)
             {
                 if (c == null) continue;
-                c.active = false;
                 c.gameObject.SetActive(false);
                 _recycledCellViews.Add(c);
             }
@@ -80,35 +73,31 @@ namespace EnhancedUI.EnhancedScroller
             var scrollRect = ScrollRect;
             if (scrollRect != null) { scrollRect.vertical = vertical; scrollRect.horizontal = !vertical; }
             var container = Container;
-            padding ??= new RectOffset();
             var count = _delegate.GetNumberOfCells(this);
-            float pos = vertical ? padding.top : padding.left;
+            float pos = 0;
             for (var i = 0; i < count; i++)
             {
                 var size = _delegate.GetCellViewSize(this, i);
                 var cellView = _delegate.GetCellView(this, i, i);
-                cellView.dataIndex = i;
-                cellView.cellIndex = i;
-                cellView.active = true;
                 var rt = (RectTransform)cellView.transform;
                 if (vertical)
                 {
                     rt.anchorMin = new Vector2(0, 1);
                     rt.anchorMax = new Vector2(1, 1);
-                    rt.sizeDelta = new Vector2(-padding.horizontal, size);
-                    rt.anchoredPosition = new Vector2(padding.left - padding.horizontal * rt.pivot.x, -pos - size * (1 - rt.pivot.y));
+                    rt.sizeDelta = new Vector2(0, size);
+                    rt.anchoredPosition = new Vector2(0, -pos - size * (1 - rt.pivot.y));
                 }
                 else
                 {
                     rt.anchorMin = new Vector2(0, 0);
                     rt.anchorMax = new Vector2(0, 1);
-                    rt.sizeDelta = new Vector2(size, -padding.vertical);
-                    rt.anchoredPosition = new Vector2(pos + size * rt.pivot.x, padding.bottom - padding.vertical * rt.pivot.y);
+                    rt.sizeDelta = new Vector2(size, 0);
+                    rt.anchoredPosition = new Vector2(pos + size * rt.pivot.x, 0);
                 }
                 _activeCellViews.Add(cellView);
                 pos += size + spacing;
             }
-            var total = pos - (count > 0 ? spacing : 0) + (vertical ? padding.bottom : padding.right);
+            var total = pos - (count > 0 ? spacing : 0);
             container.SetSizeWithCurrentAnchors(vertical ? RectTransform.Axis.Vertical : RectTransform.Axis.Horizontal, total);
         }
     }

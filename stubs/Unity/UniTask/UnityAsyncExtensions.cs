@@ -13,9 +13,6 @@ namespace Cysharp.Threading.Tasks
     public class UnityWebRequestException : Exception
     {
         public UnityWebRequest UnityWebRequest { get; }
-        public UnityWebRequest.Result Result => UnityWebRequest.result;
-        public string Error => UnityWebRequest.error;
-        public long ResponseCode => UnityWebRequest.responseCode;
         public UnityWebRequestException(UnityWebRequest request) : base(request.error) => UnityWebRequest = request;
     }
 

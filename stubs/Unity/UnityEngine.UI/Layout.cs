@@ -20,12 +20,8 @@ namespace UnityEngine.UI
     public class LayoutElement : UIBehaviour
     {
         public bool ignoreLayout { get; set; }
-        public float minWidth { get; set; } = -1;
-        public float minHeight { get; set; } = -1;
         public float preferredWidth { get; set; } = -1;
-        public float preferredHeight { get; set; } = -1;
         public float flexibleWidth { get; set; } = -1;
-        public float flexibleHeight { get; set; } = -1;
     }
 
     public abstract class LayoutGroup : UIBehaviour, ILayoutController
@@ -46,7 +42,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public abstract float preferredWidth { get; }
         public abstract float preferredHeight { get; }
         public abstract void SetLayoutHorizontal();
         public abstract void SetLayoutVertical();
@@ -57,17 +52,18 @@ namespace UnityEngine.UI
         protected float GetAlignmentOnAxis(int axis) => axis == 0 ? (int)childAlignment % 3 * 0.5f : (int)childAlignment / 3 * 0.5f;
         protected static float Current(RectTransform r, int axis) => axis == 0 ? r.rect.width : r.rect.height;
 
+        // A LayoutElement's preferred (kind 1) or flexible (kind 2) width; -1 where it sets none.
         protected static float Element(RectTransform r, int axis, int kind)
         {
             var e = r.GetComponent<LayoutElement>();
-            if (e == null) return -1;
-            return kind == 0 ? (axis == 0 ? e.minWidth : e.minHeight) : kind == 1 ? (axis == 0 ? e.preferredWidth : e.preferredHeight) : (axis == 0 ? e.flexibleWidth : e.flexibleHeight);
+            if (e == null || axis == 1) return -1;
+            return kind == 1 ? e.preferredWidth : e.flexibleWidth;
         }
 
         protected static float Preferred(RectTransform r, int axis)
         {
             var p = Element(r, axis, 1);
-            return Mathf.Max(Element(r, axis, 0), p >= 0 ? p : Current(r, axis));
+            return p >= 0 ? p : Current(r, axis);
         }
 
         protected void SetChildAlongAxis(RectTransform rect, int axis, float pos, float size)
@@ -91,7 +87,6 @@ namespace UnityEngine.UI
         public bool childControlHeight { get; set; } = true;
         protected abstract bool isVertical { get; }
 
-        public override float preferredWidth => Total(0);
         public override float preferredHeight => Total(1);
         public override void SetLayoutHorizontal() => SetChildrenAlongAxis(0);
         public override void SetLayoutVertical() => SetChildrenAlongAxis(1);
@@ -118,7 +113,7 @@ namespace UnityEngine.UI
             {
                 foreach (var c in children)
                 {
-                    var size = control ? Mathf.Max(Element(c, axis, 0), Flexible(c, axis, expand) > 0 ? inner : Mathf.Min(inner, Preferred(c, axis))) : Current(c, axis);
+                    var size = control ? (Flexible(c, axis, expand) > 0 ? inner : Mathf.Min(inner, Preferred(c, axis))) : Current(c, axis);
                     SetChildAlongAxis(c, axis, pos + (inner - size) * align, size);
                 }
                 return;
@@ -161,7 +156,6 @@ namespace UnityEngine.UI
         float Extent(int axis, int count) => count <= 0 ? 0 : axis == 0 ? count * cellSize.x + (count - 1) * spacing.x : count * cellSize.y + (count - 1) * spacing.y;
         int Count(int axis, int n) { var cols = Columns(n); return axis == 0 ? Mathf.Min(cols, n) : (n + cols - 1) / cols; }
 
-        public override float preferredWidth => padding.horizontal + Extent(0, Count(0, rectChildren.Count));
         public override float preferredHeight => padding.vertical + Extent(1, Count(1, rectChildren.Count));
         public override void SetLayoutHorizontal() => Place(0);
         public override void SetLayoutVertical() => Place(1);
@@ -181,30 +175,22 @@ namespace UnityEngine.UI
 
     public class ContentSizeFitter : UIBehaviour, ILayoutController
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit { get; set; }
+        public enum FitMode { Unconstrained, PreferredSize }
         public FitMode verticalFit { get; set; }
 
-        public void SetLayoutHorizontal() => Fit(0, horizontalFit);
-        public void SetLayoutVertical() => Fit(1, verticalFit);
-        void LateUpdate() { SetLayoutHorizontal(); SetLayoutVertical(); }
-
-        void Fit(int axis, FitMode mode)
+        public void SetLayoutHorizontal() { }
+        public void SetLayoutVertical()
         {
-            if (mode == FitMode.Unconstrained) return;
-            float size = -1;
             var group = GetComponent<LayoutGroup>();
-            var element = GetComponent<LayoutElement>();
-            if (element != null)
-                size = mode == FitMode.MinSize ? (axis == 0 ? element.minWidth : element.minHeight) : (axis == 0 ? element.preferredWidth : element.preferredHeight);
-            if (size < 0 && group != null) size = axis == 0 ? group.preferredWidth : group.preferredHeight;
-            if (size >= 0) ((RectTransform)transform).SetSizeWithCurrentAnchors(axis == 0 ? RectTransform.Axis.Horizontal : RectTransform.Axis.Vertical, size);
+            if (verticalFit == FitMode.PreferredSize && group != null)
+                ((RectTransform)transform).SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, group.preferredHeight);
         }
+        void LateUpdate() => SetLayoutVertical();
     }
 
     public class AspectRatioFitter : UIBehaviour, ILayoutController
     {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+        public enum AspectMode { None, FitInParent, EnvelopeParent }
         [SerializeField] private AspectMode m_AspectMode;
         [SerializeField] private float m_AspectRatio = 1;
 
@@ -218,27 +204,15 @@ namespace UnityEngine.UI
         void Apply()
         {
             var rt = (RectTransform)transform;
-            switch (m_AspectMode)
-            {
-                case AspectMode.WidthControlsHeight:
-                    rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, rt.rect.width / m_AspectRatio);
-                    break;
-                case AspectMode.HeightControlsWidth:
-                    rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, rt.rect.height * m_AspectRatio);
-                    break;
-                case AspectMode.FitInParent:
-                case AspectMode.EnvelopeParent:
-                    if (!(rt.parent is RectTransform parent)) break;
-                    var s = parent.rect.size;
-                    var width = s.y * m_AspectRatio;
-                    var byHeight = (width <= s.x) == (m_AspectMode == AspectMode.FitInParent);
-                    var size = byHeight ? new Vector2(width, s.y) : new Vector2(s.x, s.x / m_AspectRatio);
-                    rt.anchorMin = Vector2.zero;
-                    rt.anchorMax = Vector2.one;
-                    rt.anchoredPosition = Vector2.zero;
-                    rt.sizeDelta = size - s;
-                    break;
-            }
+            if (m_AspectMode == AspectMode.None || !(rt.parent is RectTransform parent)) return;
+            var s = parent.rect.size;
+            var width = s.y * m_AspectRatio;
+            var byHeight = (width <= s.x) == (m_AspectMode == AspectMode.FitInParent);
+            var size = byHeight ? new Vector2(width, s.y) : new Vector2(s.x, s.x / m_AspectRatio);
+            rt.anchorMin = Vector2.zero;
+            rt.anchorMax = Vector2.one;
+            rt.anchoredPosition = Vector2.zero;
+            rt.sizeDelta = size - s;
         }
     }
 }

@@ -6,6 +6,5 @@ namespace UnityEngine
     public class AsyncOperation
     {
         public Task Task { get; protected set; } = Task.CompletedTask;
-        public bool isDone => Task.IsCompleted;
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using EnhancedUI.EnhancedScroller;
@@ -142,7 +143,7 @@ namespace BraviLor.Scripts.Views
             switch (obj)
             {
                 case PlotListingPropertyType.Area:
-                    Plots = Plots.OrderBy(x => float.TryParse(x.Type.Area, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var area) ? area : 0).ToList();
+                    Plots = Plots.OrderBy(x => float.TryParse(x.Type.Area, NumberStyles.Float, CultureInfo.InvariantCulture, out var area) ? area : 0).ToList();
                     LoadPlots();
                     break;
                 case PlotListingPropertyType.Description:

@@ -33,8 +33,6 @@ namespace UnityEngine
                     if (value) PlayerLoop.Activate(m); else PlayerLoop.Disable(m);
             }
         }
-
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

@@ -11,13 +11,11 @@ namespace UnityEngine
 {
     public class Time
     {
-        static readonly Stopwatch Clock = Stopwatch.StartNew();
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float deltaTime { get; internal set; } = 1f / 60f;
         public static float unscaledDeltaTime { get; internal set; } = 1f / 60f;
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup => (float)Clock.Elapsed.TotalSeconds;
     }
 
     public static class PlayerLoop
@@ -35,7 +33,6 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> Awoken = new();
         static readonly Dictionary<(Type, string), MethodInfo> Methods = new();
 
-        public static SynchronizationContext Context => Main;
         public static event Action EarlyUpdate, Updating;
         public static IEnumerable<GameObject> SceneRoots => Roots.Select(t => t.gameObject).ToArray();
 

@@ -1,12 +1,11 @@
 // Stand-in for Unity's UnityEngine.Transform and RectTransform (stubs/Unity): hierarchy, sibling order, poses; world units are screen pixels.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform parent_;
         [NonSerialized] internal readonly List<Transform> children = new();
@@ -18,7 +17,6 @@ namespace UnityEngine
         public Transform root => parent_ is null ? this : parent_.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public Transform Find(string n)
         {
@@ -73,7 +71,6 @@ namespace UnityEngine
         public virtual Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parent_ is null ? ls : Vector3.Scale(parent_.lossyScale, ls);
 
@@ -100,7 +97,6 @@ namespace UnityEngine
 
         public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-        public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
     }
 
     public sealed class RectTransform : Transform
