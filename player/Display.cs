@@ -84,7 +84,9 @@ namespace BraviLor.Player
             switch (c)
             {
                 case TMP_Text x when x.enabled && !string.IsNullOrEmpty(x.text):
-                    s.Kind = "text"; s.Text = Regex.Replace(x.text, "<[^<>]*>", ""); s.Colour = x.color; break; // the rich text tags as shown
+                    s.Kind = "text"; s.Text = Regex.Replace(x.text, "<[^<>]*>", ""); s.Colour = x.color; // the rich text tags as shown
+                    if (x.font != null) s.Detail = "font=" + x.font.name;
+                    break;
                 case Text x when x.enabled && !string.IsNullOrEmpty(x.text):
                     s.Kind = "text"; s.Text = x.text; s.Colour = x.color; break;
                 case RawImage x when x.enabled:

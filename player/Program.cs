@@ -35,6 +35,7 @@ namespace BraviLor.Player
             string data = "data", streaming = "StreamingAssets";
             var circular = false;
             var offline = false;
+            var fontTester = false;
             for (var i = 0; i < args.Length; i++)
                 switch (args[i])
                 {
@@ -44,8 +45,9 @@ namespace BraviLor.Player
                     case "--height": Screen.height = int.Parse(args[++i]); break;
                     case "--circular": circular = true; break;
                     case "--offline": offline = true; break;
+                    case "--font-tester": fontTester = true; break;
                     default:
-                        Console.Error.WriteLine("usage: player [--data DIR] [--streaming DIR] [--width W --height H] [--circular] [--offline]");
+                        Console.Error.WriteLine("usage: player [--data DIR] [--streaming DIR] [--width W --height H] [--circular] [--offline] [--font-tester]");
                         return 2;
                 }
             Application.persistentDataPath = Path.GetFullPath(data);
@@ -58,7 +60,7 @@ namespace BraviLor.Player
 
             PlayerLoop.Install();
             Touch.Frames = Frames;
-            Scene.Build(circular);
+            Scene.Build(circular, fontTester);
 
             var lines = new BlockingCollection<string>();
             new Thread(() =>

@@ -1,14 +1,10 @@
-using System.Reflection;
 using BraviLor.Player;
 using BraviLor.Scripts.Models.ApiModel;
 using BraviLor.Scripts.Models.Customer;
 using BraviLor.Scripts.Models.Property;
 using BraviLor.Scripts.Services;
-using BraviLor.Scripts.Utilities;
 using BraviLor.Scripts.ViewModels;
 using Newtonsoft.Json;
-using TMPro;
-using UnityEngine;
 using Xunit;
 
 namespace BraviLor.Tests
@@ -140,30 +136,16 @@ namespace BraviLor.Tests
         [Fact]
         public void FontTesterDropdownSwitchesTheFontOfEveryTextInItsContainer()
         {
-            World.Fresh();
-            static TextMeshProUGUI Text(string name, Transform parent)
-            {
-                var rt = new GameObject(name).AddComponent<RectTransform>();
-                if (parent != null) rt.SetParent(parent, false);
-                return rt.gameObject.AddComponent<TextMeshProUGUI>();
-            }
-            var fonts = new[] { "Serif", "Sans" }.Select(n => { var f = ScriptableObject.CreateInstance<TMP_FontAsset>(); f.name = n; return f; }).ToList();
-            var root = new GameObject("FontTester");
-            root.SetActive(false);
-            var container = root.AddComponent<RectTransform>();
-            var texts = new List<TextMeshProUGUI> { Text("Title", container), Text("Body", container) };
-            texts.Add(Text("Line", texts[1].transform));
-            var outside = Text("Outside", null);
-            var dropdown = Text("Dropdown", null).gameObject.AddComponent<TMP_Dropdown>();
-            var tester = Scene.Set(root.AddComponent<FontTester>(), "fontAssets", fonts, "container", container, "dropdown", dropdown);
-            typeof(FontTester).GetMethod("OnValidate", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(tester, null);
-            root.SetActive(true);
-
-            Assert.Equal(new[] { "Serif", "Sans" }, dropdown.options.Select(o => o.text));
-            Assert.All(texts, t => Assert.Same(fonts[0], t.font));
-            dropdown.value = 1;
-            Assert.All(texts, t => Assert.Same(fonts[1], t.font));
-            Assert.Null(outside.font);
+            World.WallMode(fontTester: true);
+            string[] Panel() => Display.Visible().Where(s => s.Path.StartsWith("FontTesterCanvas/") && s.Kind == "text").Select(s => $"{s.Text} {s.Detail}").ToArray();
+            const string sample = "The quick brown fox jumps over the lazy dog";
+            Assert.Equal(new[] { sample + " font=Serif", "Serif font=Serif" }, Panel());
+            World.Tap("Dropdown");
+            Assert.Equal(new[] { "Serif", "Sans", "Mono" }, Display.Visible().Where(s => s.Path.EndsWith("Dropdown List/Item/Item Label")).Select(s => s.Text));
+            World.Tap("Sans");
+            Assert.Equal(new[] { sample + " font=Sans", "Sans font=Sans" }, Panel());
+            World.Tap("menu-next");
+            Assert.Null(World.Shown("Brochure").Detail);
         }
 
         [Fact]

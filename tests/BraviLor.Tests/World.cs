@@ -75,10 +75,10 @@ namespace BraviLor.Tests
         }
 
         // The app as the player starts it: the scene built, the cache screen run to its end and faded into the wall mode screen.
-        public static BraviLor.Player.SceneObjects WallMode(bool circularMenu = false, int developmentId = 1, string key = Api.Key1)
+        public static BraviLor.Player.SceneObjects WallMode(bool circularMenu = false, int developmentId = 1, string key = Api.Key1, bool fontTester = false)
         {
             Fresh(developmentId, key);
-            var scene = BraviLor.Player.Scene.Build(circularMenu);
+            var scene = BraviLor.Player.Scene.Build(circularMenu, fontTester);
             Run(() => UnityEngine.Object.FindObjectOfType<BraviLor.Scripts.Views.CacheCanvasView>() == null
                       && UnityEngine.Object.FindObjectOfType<BraviLor.Scripts.Views.WallModeCanvasView>() != null, 60);
             Wait(0.5f);

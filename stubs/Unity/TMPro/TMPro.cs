@@ -1,8 +1,11 @@
 // Stand-in for TextMesh Pro (namespace TMPro; stubs/Unity): texts keep their text, colour, font and margin; the style sheet holds
 // a non-public m_StyleList and TMP_Style a non-public (name, opening, closing) constructor, as ThemeUtility reaches them by reflection.
+// A dropdown's click shows its options (a clone of its template, one item an option); an item's click sets value and hides the list;
+// its caption shows the chosen option.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -62,11 +65,10 @@ namespace TMPro
     public static class TMP_Settings
     {
         static TMP_StyleSheet s_StyleSheet;
-        public static TMP_StyleSheet defaultStyleSheet => GetStyleSheet();
         public static TMP_StyleSheet GetStyleSheet() => s_StyleSheet ??= ScriptableObject.CreateInstance<TMP_StyleSheet>();
     }
 
-    public class TMP_Dropdown : Selectable
+    public class TMP_Dropdown : Selectable, IPointerClickHandler
     {
         public class OptionData
         {
@@ -78,7 +80,20 @@ namespace TMPro
 
         public class DropdownEvent : UnityEvent<int> { }
 
+        // the template's item (the Toggle in Unity's); its click selects its option
+        protected internal class DropdownItem : MonoBehaviour, IPointerClickHandler
+        {
+            public TMP_Text text;
+            public TMP_Dropdown dropdown;
+            public int index;
+            public void OnPointerClick(PointerEventData eventData) => dropdown.OnSelectItem(index);
+        }
+
         [SerializeField] private int m_Value;
+        private GameObject m_Dropdown;
+        public TMP_Text captionText;
+        public RectTransform template;
+        public TMP_Text itemText;
         public List<OptionData> options { get; set; } = new List<OptionData>();
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 
@@ -89,8 +104,55 @@ namespace TMPro
             {
                 if (value == m_Value || options.Count == 0) return;
                 m_Value = Mathf.Clamp(value, 0, options.Count - 1);
+                RefreshShownValue();
                 onValueChanged.Invoke(m_Value);
             }
+        }
+
+        protected override void Start()
+        {
+            base.Start();
+            RefreshShownValue();
+        }
+
+        public void RefreshShownValue()
+        {
+            if (captionText != null && options.Count > 0) captionText.text = options[Mathf.Clamp(m_Value, 0, options.Count - 1)].text;
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData) => Show();
+
+        public void Show()
+        {
+            if (!IsActive() || !IsInteractable() || m_Dropdown != null) return;
+            var item = itemText.transform.parent.gameObject;
+            if (item.GetComponent<DropdownItem>() == null) item.AddComponent<DropdownItem>().text = itemText;
+            m_Dropdown = Instantiate(template.gameObject, transform);
+            m_Dropdown.name = "Dropdown List";
+            var itemTemplate = m_Dropdown.GetComponentInChildren<DropdownItem>(true);
+            var height = ((RectTransform)itemTemplate.transform).rect.height;
+            for (var i = 0; i < options.Count; i++)
+            {
+                var clone = Instantiate(itemTemplate, itemTemplate.transform.parent);
+                clone.text.text = options[i].text;
+                clone.dropdown = this;
+                clone.index = i;
+                ((RectTransform)clone.transform).anchoredPosition -= new Vector2(0, height * i);
+            }
+            itemTemplate.gameObject.SetActive(false);
+            m_Dropdown.SetActive(true);
+        }
+
+        public void Hide()
+        {
+            if (m_Dropdown != null) Destroy(m_Dropdown);
+            m_Dropdown = null;
+        }
+
+        private void OnSelectItem(int index)
+        {
+            value = index;
+            Hide();
         }
     }
 }

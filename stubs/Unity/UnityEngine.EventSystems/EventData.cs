@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.EventSystems event data (BaseEventData, PointerEventData, RaycastResult) and handler interfaces (stubs/Unity).
-using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
@@ -7,9 +6,6 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
         public EventSystem eventSystem { get; }
-        public bool used { get; private set; }
-        public void Use() => used = true;
-        public void Reset() => used = false;
     }
 
     public class PointerEventData : BaseEventData
@@ -23,13 +19,11 @@ namespace UnityEngine.EventSystems
         public GameObject pointerClick { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
-        public List<GameObject> hovered = new List<GameObject>();
         public bool eligibleForClick { get; set; }
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public int clickCount { get; set; }
         public bool useDragThreshold { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
@@ -46,8 +40,6 @@ namespace UnityEngine.EventSystems
         public int sortingOrder;
         public Vector3 worldPosition;
         public Vector2 screenPosition;
-        public bool isValid => module != null && gameObject != null;
-        public void Clear() => this = default;
     }
 
     public interface IEventSystemHandler { }

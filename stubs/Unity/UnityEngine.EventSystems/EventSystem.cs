@@ -1,5 +1,6 @@
-// Stand-in for Unity's UnityEngine.EventSystems.EventSystem (stubs/Unity): RaycastAll hit-tests the Graphics of the canvases;
-// PointerDown/PointerMove/PointerUp/Tap (stand-in only) play a touch as Unity's input module does, for the player and tests.
+// Stand-in for Unity's UnityEngine.EventSystems.EventSystem (stubs/Unity): RaycastAll hit-tests the Graphics of the canvases, then asks
+// the scene's Physics2DRaycasters (behind the screen-space overlay canvases); PointerDown/PointerMove/PointerUp (stand-in only) play a
+// touch as Unity's input module does, for the player and tests.
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -20,6 +21,8 @@ namespace UnityEngine.EventSystems
             var depth = 0;
             foreach (var root in PlayerLoop.SceneRoots) Walk(root.transform, null, eventData.position, ref depth, raycastResults);
             raycastResults.Sort((a, b) => b.depth.CompareTo(a.depth));
+            foreach (var module in FindObjectsOfType<Physics2DRaycaster>())
+                if (module.IsActive()) module.Raycast(eventData, raycastResults);
             for (var i = 0; i < raycastResults.Count; i++) { var r = raycastResults[i]; r.index = i; raycastResults[i] = r; }
         }
 
@@ -72,15 +75,15 @@ namespace UnityEngine.EventSystems
             var prev = Chain(e.pointerEnter);
             var next = Chain(go);
             foreach (var o in prev)
-                if (!next.Contains(o)) { ExecuteEvents.Execute(o, e, ExecuteEvents.pointerExitHandler); e.hovered.Remove(o); }
+                if (!next.Contains(o)) { ExecuteEvents.Execute(o, e, ExecuteEvents.pointerExitHandler); }
             e.pointerEnter = go;
             foreach (var o in next)
-                if (!prev.Contains(o)) { ExecuteEvents.Execute(o, e, ExecuteEvents.pointerEnterHandler); e.hovered.Add(o); }
+                if (!prev.Contains(o)) { ExecuteEvents.Execute(o, e, ExecuteEvents.pointerEnterHandler); }
         }
 
         public PointerEventData PointerDown(Vector2 position, int pointerId = 0)
         {
-            var e = new PointerEventData(this) { pointerId = pointerId, position = position, pressPosition = position, eligibleForClick = true, useDragThreshold = true, clickCount = 1 };
+            var e = new PointerEventData(this) { pointerId = pointerId, position = position, pressPosition = position, eligibleForClick = true, useDragThreshold = true };
             _pointers[pointerId] = e;
             var go = Hit(e);
             e.pointerPressRaycast = e.pointerCurrentRaycast;
@@ -130,12 +133,6 @@ namespace UnityEngine.EventSystems
             e.eligibleForClick = e.dragging = false;
             e.pointerPress = e.rawPointerPress = e.pointerDrag = e.pointerClick = null;
             EnterExit(e, null);
-        }
-
-        public void Tap(Vector2 position, int pointerId = 0)
-        {
-            PointerDown(position, pointerId);
-            PointerUp(pointerId);
         }
     }
 }

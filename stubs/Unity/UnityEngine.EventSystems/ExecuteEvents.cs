@@ -46,7 +46,6 @@ namespace UnityEngine.EventSystems
             for (var t = root == null ? null : root.transform; t != null; t = t.parent)
             {
                 if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-                if (eventData != null && eventData.used) break;
             }
             return null;
         }
