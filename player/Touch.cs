@@ -27,6 +27,13 @@ namespace BraviLor.Player
             var hit = Path(EventSystem.current.PointerDown(p).rawPointerPress);
             LeanTouch.PressFinger(0, p);
             Frames(steps == 0 ? 3 : 1);
+            if (steps > 0) // as a finger does, the first move just crosses the drag threshold, where Unity begins a drag
+            {
+                var first = p + by * Mathf.Min(1, EventSystem.current.pixelDragThreshold / by.magnitude);
+                EventSystem.current.PointerMove(first);
+                LeanTouch.MoveFinger(0, first);
+                Frames(1);
+            }
             for (var i = 1; i <= steps; i++)
             {
                 EventSystem.current.PointerMove(p + by * i / steps);

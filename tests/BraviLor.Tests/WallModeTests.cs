@@ -78,7 +78,7 @@ namespace BraviLor.Tests
             var before = At("ListNavigation/MainButton").Centre;
             Touch.Drag(before, new Vector2(500, 100));
             World.Wait(0.5f);
-            Assert.True((before + new Vector2(500, 100) - At("ListNavigation/MainButton").Centre).magnitude < 51, "menu not dragged");
+            Assert.True((before + new Vector2(500, 100) - At("ListNavigation/MainButton").Centre).magnitude < 11, "menu not dragged");
         }
 
         [Fact]
@@ -88,14 +88,14 @@ namespace BraviLor.Tests
             Touch.Drag(At("MainButton/Disc").Centre, new Vector2(600, 0));
             World.Wait(0.5f);
             var centre = At("MainButton/Disc").Centre;
-            Assert.True((new Vector2(900, 540) - centre).magnitude < 51, "closed menu not dragged");
+            Assert.True((new Vector2(900, 540) - centre).magnitude < 11, "closed menu not dragged");
             World.Tap("MainButton");
             Assert.Equal(RootNames, Display.Visible().Where(s => s.Path.EndsWith("Slice/Content/Text")).Select(s => s.Text));
             Assert.Equal(Enumerable.Range(0, 8).Select(i => $"angles={i * 45}..{i * 45 + 45}"), Display.Visible().Where(s => s.Path.EndsWith("Slice/Disc")).Select(s => s.Detail.Split(' ')[2]));
             Assert.Equal("menu-close", Icon());
             Touch.Drag(centre + new Vector2(0, 240), new Vector2(-300, 0));
             World.Wait(0.5f);
-            Assert.True((centre - new Vector2(300, 0) - At("MainButton/Disc").Centre).magnitude < 51, "open menu not dragged");
+            Assert.True((centre - new Vector2(300, 0) - At("MainButton/Disc").Centre).magnitude < 11, "open menu not dragged");
             centre = At("MainButton/Disc").Centre;
             TapAt(centre + 165 * 67.5f.DegreeToPolarCoords());
             Assert.Equal("texture 1024x512", At("ImageContainer/Image").Detail);
