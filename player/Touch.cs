@@ -27,19 +27,10 @@ namespace BraviLor.Player
             var hit = Path(EventSystem.current.PointerDown(p).rawPointerPress);
             LeanTouch.PressFinger(0, p);
             Frames(steps == 0 ? 3 : 1);
-            if (steps > 0) // as a finger does, the first move just crosses the drag threshold, where Unity begins a drag
-            {
-                var first = p + by * Mathf.Min(1, EventSystem.current.pixelDragThreshold / by.magnitude);
-                EventSystem.current.PointerMove(first);
-                LeanTouch.MoveFinger(0, first);
-                Frames(1);
-            }
-            for (var i = 1; i <= steps; i++)
-            {
-                EventSystem.current.PointerMove(p + by * i / steps);
-                LeanTouch.MoveFinger(0, p + by * i / steps);
-                Frames(1);
-            }
+            void Move(Vector2 to) { EventSystem.current.PointerMove(to); LeanTouch.MoveFinger(0, to); Frames(1); }
+            // as a finger does, the first move just crosses the drag threshold, where Unity begins a drag
+            if (steps > 0) Move(p + by * Mathf.Min(1, EventSystem.current.pixelDragThreshold / by.magnitude));
+            for (var i = 1; i <= steps; i++) Move(p + by * i / steps);
             if (steps > 0) EventSystem.current.PointerMove(p + by);
             EventSystem.current.PointerUp();
             LeanTouch.ReleaseFinger(0);

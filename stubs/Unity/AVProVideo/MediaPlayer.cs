@@ -77,8 +77,9 @@ namespace RenderHeads.Media.AVProVideo
             if (_opening)
             {
                 _opening = false;
-                if (!Path.Path.Contains("://") && !File.Exists(Path.Path)) { Raise(MediaPlayerEvent.EventType.Error, ErrorCode.LoadFailed); return; }
-                if (!Path.Path.Contains("://") && !ReadSize(Path.Path)) { Raise(MediaPlayerEvent.EventType.Error, ErrorCode.DecodeFailed); return; }
+                var local = !Path.Path.Contains("://");
+                if (local && !File.Exists(Path.Path)) { Raise(MediaPlayerEvent.EventType.Error, ErrorCode.LoadFailed); return; }
+                if (local && !ReadSize(Path.Path)) { Raise(MediaPlayerEvent.EventType.Error, ErrorCode.DecodeFailed); return; }
                 _ready = true;
                 Raise(MediaPlayerEvent.EventType.MetaDataReady);
                 Raise(MediaPlayerEvent.EventType.ReadyToPlay);
