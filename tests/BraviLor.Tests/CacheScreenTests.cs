@@ -118,13 +118,36 @@ namespace BraviLor.Tests
             Assert.NotEmpty(IoC.Resolve<IGetPlotsService>().Get(development).Result);
             Assert.NotNull(IoC.Resolve<IGetLocalAreaService>().Get(development).Result);
             Assert.NotEmpty(IoC.Resolve<IGetRootPlotContainersService>().Get(development).Result);
+
+            // GDPR text that was never cached (a locked development's) is left empty rather than ending the start.
+            File.Delete(Cache(1, "gdprInfo.txt"));
+            World.Fresh(online: false, data: data, apiUrl: "http://127.0.0.1:9/");
+            Assert.True(Start().ok);
+        }
+
+        [Fact]
+        public void FailedSitePlan3dFetchIsReportedAndNotKeptForTheSession()
+        {
+            World.Fresh();
+            var settings = IoC.Resolve<SettingsService>();
+            Assert.True(World.Await(settings.LoadSettings()));
+            var service = IoC.Resolve<IGetSitePlan3dService>();
+            var development = new DevelopmentInfo { Id = 1, RegistrationKey = Api.Key1 };
+            settings.AppSettings.ApiUrl = "http://127.0.0.1:9/";
+            var failed = service.Get(development);
+            World.Run(() => failed.IsCompleted);
+            Assert.True(failed.IsFaulted);
+
+            settings.AppSettings.ApiUrl = Api.Url;
+            Assert.NotEmpty(World.Await(service.Get(development)));
         }
 
         // A client whose every asset download fails, as when the server drops the connection.
         private class FailingApiClient : IApiClient
         {
             public int Downloads;
-            public UniTask<bool> Authenticate(int attempts, float intervalSeconds) => new(true);
+            public bool Authenticated = true;
+            public UniTask<bool> Authenticate(int attempts, float intervalSeconds) => new(Authenticated);
             public UniTask<string> Request(string requestUri) => throw new NotSupportedException();
             public UniTask<HttpResponseMessage> Post(string requestUri, StringContent content) => throw new NotSupportedException();
             public UniTask<List<DownloadItem>> GetAssetSizes(List<DownloadItem> items, CancellationToken token)
@@ -154,6 +177,14 @@ namespace BraviLor.Tests
             Assert.Equal(3, client.Downloads);
             Assert.Contains("Download failed. Re-attempting in 2 seconds...", messages);
             Assert.Equal("Download failed.", messages.Last());
+
+            client = new FailingApiClient { Authenticated = false };
+            var descriptions = new List<string>();
+            progress = new Progress<DownloadStatus>(s => descriptions.Add(s.MessageDescription));
+            Assert.False(World.Await(new DownloadManager(client).TryDownload(new List<DownloadItem> { item }, progress, 2, 2, default)));
+            World.Wait(0.1f);
+            Assert.Equal("Authentication failed with the server.\nPlease check your credentials.", descriptions.Last());
+            Assert.Equal(0, client.Downloads);
         }
 
         [Fact]

@@ -16,7 +16,7 @@ namespace BraviLor.Tests
         }
 
         [Fact]
-        public void CreateCustomerSucceedsOnceAndGivesTheServersMessageFor400()
+        public void CreateCustomerSucceedsOnceAndFailsWithTheServersMessage()
         {
             LoadSettings();
             var customers = IoC.Resolve<ICustomerService>();
@@ -28,6 +28,9 @@ namespace BraviLor.Tests
             Assert.True(created.IsSuccessful);
             Assert.False(again.IsSuccessful);
             Assert.Contains(email, again.ErrorMessage, StringComparison.OrdinalIgnoreCase);
+            var unauthorised = World.Await(customers.CreateCustomer(NewEmail(), "Ann", "Lee", "wrong-key"));
+            Assert.False(unauthorised.IsSuccessful);
+            Assert.Contains("Registration-Key", unauthorised.ErrorMessage);
         }
 
         [Fact]

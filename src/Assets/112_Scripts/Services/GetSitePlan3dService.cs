@@ -69,7 +69,7 @@ namespace BraviLor.Scripts.Services
             catch (Exception e)
             {
                 Debug.WriteLine(e.Message);
-                return new List<Siteplan3D>();
+                throw;
             }
         }
 

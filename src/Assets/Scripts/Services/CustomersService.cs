@@ -48,7 +48,7 @@ namespace BraviLor.Scripts.Services
                 var response = await webClient.PostAsync(requestUriString,
                     new StringContent(serializedObject, Encoding.UTF8, "application/json"));
             
-                if ((int)response.StatusCode == 400)
+                if (!response.IsSuccessStatusCode)
                 {
                     return new CreateCustomerApiResult()
                     {

@@ -33,7 +33,7 @@ namespace BraviLor.Scripts.Services
         public async Task<GetCustomerFavouritesApiResult> GetCustomerFavourites(string email, string registrationKey)
         {
             var apiResult = new GetCustomerFavouritesApiResult {Favourites = new List<int>()};
-            var requestUriString = _settingsService.AppSettings.ApiUrl + "v2/GetCustomerFavourites/" + email;
+            var requestUriString = _settingsService.AppSettings.ApiUrl + "v2/GetCustomerFavourites/" + Uri.EscapeDataString(email);
 
             var webClient = new HttpClient();
             webClient.DefaultRequestHeaders.Add("Registration-Key", registrationKey);

@@ -21,11 +21,11 @@ namespace BraviLor.Scripts.Utilities
 
         public static bool IsWebSite(this string url)
         {
-            var extension = Path.GetExtension(url).ToLower();
             var extensions = new[] {".html", ".htm", ".php", ".aspx", ".asp"};
             return Uri.TryCreate(url, UriKind.Absolute, out var result)
                && (result.Scheme == "http" || result.Scheme == "https")
-               && (!Path.HasExtension(url) || extensions.Contains(extension));
+               && (!Path.HasExtension(result.AbsolutePath)
+                   || extensions.Contains(Path.GetExtension(result.AbsolutePath).ToLower()));
         }
 
         public static string BytesToString(this long bytes)

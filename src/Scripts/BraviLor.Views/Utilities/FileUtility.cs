@@ -15,6 +15,8 @@ namespace BraviLor.Scripts.Utilities
         public async Task<T> LoadObjectFromLocal<T>(string fileName)
         {
             string rawJson = await LoadTextFromFile(fileName);
+            if (rawJson == null)
+                return default;
             T readObject = JsonConvert.DeserializeObject<T>(rawJson);
             return readObject;
         }

@@ -49,9 +49,9 @@ namespace BraviLor.Scripts.Utilities.Download
                 DevelopmentRegistrationKey = devInfo.RegistrationKey,
             };
             var body = JsonConvert.SerializeObject(info);
-            var content = new StringContent(body, Encoding.UTF8, "application/json");
             for (var attempt = 0; attempt < attempts; attempt++)
             {
+                var content = new StringContent(body, Encoding.UTF8, "application/json");
                 Debug.Log("Authenticating with the server: (Attempt " + (attempt + 1) + " of " + attempts + ".)");
                 var response = await Post("AssetsApi/authenticate", content);
                 if (response.IsSuccessStatusCode)

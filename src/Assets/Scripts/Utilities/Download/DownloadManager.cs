@@ -65,6 +65,8 @@ namespace BraviLor.Scripts.Utilities.Download
             while (true) 
             {
                 var failedDownloads = await Download(downloadItems, cancellationToken);
+                if (failedDownloads == null)
+                    return false;
                 if (!failedDownloads.Any())
                     return true;
 
