@@ -1,9 +1,13 @@
+using System.Globalization;
 using BraviLor.Scripts.Models;
+using BraviLor.Scripts.Models.ApiModel;
+using BraviLor.Scripts.Models.LocalArea;
 using BraviLor.Scripts.Services;
 using BraviLor.Scripts.Utilities;
 using BraviLor.Scripts.Utilities.Download;
 using BraviLor.Scripts.ViewModels;
 using Cysharp.Threading.Tasks;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace BraviLor.Tests
@@ -101,6 +105,36 @@ namespace BraviLor.Tests
             Assert.True(File.Exists(Cache(1, "plots.txt")));
             Assert.True(File.Exists(Cache(2, "plots.txt")));
             Assert.Equal(2, IoC.Resolve<ApplicationViewModel>().ActiveDevelopmentInfo.Id);
+            Assert.True(File.Exists(Path.Combine(World.Data, "2", "TemplateAssets", "idle.mp4")));
+        }
+
+        [Fact]
+        public void AContainerWithoutAnInteractiveAssetIsCached()
+        {
+            World.Started();
+            var development = IoC.Resolve<ApplicationViewModel>().ActiveDevelopmentInfo;
+            World.Await(IoC.Resolve<IGetRootPlotContainersService>().Get(development)).Single().SubPlotContainers.Single().InteractiveAsset = null;
+
+            Assert.True(Start().ok);
+        }
+
+        [Fact]
+        public void LocalAreaCoordinatesReadTheSameWhereTheDecimalSeparatorIsAComma()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            (comma.NumberFormat.NumberDecimalSeparator, comma.NumberFormat.NumberGroupSeparator) = (",", ".");
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                var area = JsonConvert.DeserializeObject<LocalAreaApiResultModel>(
+                    "{'Latitude':'52.5','Longitude':'-1.25','LocalAreaCategories':[],'POIs':[{'Latitude':'52.25','Longitude':'-1.5'}]}").FromApi();
+                Assert.Equal((52.5, -1.25, 52.25, -1.5), (area.CenterLatitude, area.CenterLongitude, area.PoiList[0].Location.x, area.PoiList[0].Location.y));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -62,5 +62,40 @@ namespace BraviLor.Tests
             Assert.Equal(1, updates);
             Assert.Equal(new List<int> { 13, 14, 16 }, Ids(filter.Plots));
         }
+
+        [Fact]
+        public void ChangesAfterTheFirstTickAreAppliedToo()
+        {
+            var filter = StartedFilter();
+            filter.StartUpdating();
+            World.Wait(1.5f);
+
+            filter.SelectedBedroomMin = 3;
+            World.Wait(1.5f);
+
+            Assert.Equal(new List<int> { 11, 12, 13, 14 }, Ids(filter.Plots));
+        }
+
+        private class PendingPlots : IGetPlotsService
+        {
+            public Task<List<Plot>> Get(BraviLor.Scripts.Models.DevelopmentInfo developmentInfo) => new TaskCompletionSource<List<Plot>>().Task;
+        }
+
+        [Fact]
+        public void DestroyBeforeTheStatusFiltersAreFilled()
+        {
+            World.Fresh();
+            new FilterViewModel(IoC.Resolve<ApplicationViewModel>(), new PendingPlots(), null, null).Destroy();
+        }
+
+        [Fact]
+        public void InADevelopmentGroupTheFilterHoldsTheActiveDevelopmentsPlots()
+        {
+            World.Started(3, Api.Key3);
+            var filter = IoC.Resolve<FilterViewModel>();
+            World.Run(() => filter.StatusFilters is { Count: > 0 });
+
+            Assert.Equal(new List<int> { 21, 22, 23 }, Ids(filter.Plots));
+        }
     }
 }

@@ -244,5 +244,44 @@ namespace BraviLor.Tests
 
             Assert.Equal(new[] { "1", "2", "3", "4" }, Numbers());
         }
+
+        [Fact]
+        public void AvailabilityViewModelAnnouncesTheListingSettingsItLoads()
+        {
+            World.Started();
+            var vm = IoC.Resolve<AvailabilityContainerViewModel>();
+            var changed = new List<string>();
+            vm.PropertyChanged += (_, name) => changed.Add(name);
+            World.Await(Await(vm.Init()));
+
+            Assert.Contains(nameof(vm.PlotListingSettingsList), changed);
+            Assert.NotEmpty(vm.PlotListingSettingsList);
+        }
+
+        private static async Task<bool> Await(Cysharp.Threading.Tasks.UniTask task) { await task; return true; }
+
+        [Fact]
+        public void UnitSetBeforeTheDimensionsReachesThem()
+        {
+            var type = new PlotType { IsMetric = false, Dimensions = new List<Dimension> { new() { MetricDimensions = "5m", ImperalDimensions = "16ft" } } };
+
+            Assert.Equal("16ft", type.Dimensions[0].SelectedDimension);
+        }
+
+        [Fact]
+        public void CloneKeepsTheInteractiveFlagAndMissingRegions()
+        {
+            var clone = new PlotAsset { Name = "Site", IsInteractive = true }.Clone();
+
+            Assert.Equal(("Site", true, null), (clone.Name, clone.IsInteractive, clone.Regions));
+        }
+
+        [Fact]
+        public void AllSubPlotsOfAContainerWithoutSubContainersAreItsOwnPlots()
+        {
+            var plot = new Plot();
+
+            Assert.Equal(new[] { plot }, new PlotContainer { SubPlots = new List<Plot> { plot } }.AllSubPlots());
+        }
     }
 }

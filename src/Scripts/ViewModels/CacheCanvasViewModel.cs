@@ -454,6 +454,10 @@ namespace BraviLor.Scripts.ViewModels
 
         async System.Threading.Tasks.Task<bool> CacheAssets()
         {
+            _downloadQueue.Clear();
+            _navigationItemAssets.Clear();
+            _plotTypes.Clear();
+            _plotContainers.Clear();
             CacheThemeAssets();
             CacheNavigationItemAssets();
             CacheGalleryAssets();
@@ -587,7 +591,8 @@ namespace BraviLor.Scripts.ViewModels
                 }
 
                 _downloadQueue.Add(new DownloadItem(plotContainer.CGIAsset.Asset, plotContainerFolder));
-                _downloadQueue.Add(new DownloadItem(plotContainer.InteractiveAsset.Asset, plotContainerFolder));
+                if (plotContainer.InteractiveAsset != null)
+                    _downloadQueue.Add(new DownloadItem(plotContainer.InteractiveAsset.Asset, plotContainerFolder));
             }
         }
 
@@ -661,6 +666,7 @@ namespace BraviLor.Scripts.ViewModels
 
         public override void Destroy()
         {
+            _isCancelled = true;
             _cancellationToken.Cancel();
             base.Destroy();
         }

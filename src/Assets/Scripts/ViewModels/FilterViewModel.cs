@@ -114,6 +114,9 @@ namespace BraviLor.Scripts.ViewModels
 
         public override void Destroy()
         {
+            if (StatusFilters == null)
+                return;
+
             foreach (var status in StatusFilters)
                 status.PropertyChanged -= OnFilterStatusChanged;
         }
@@ -133,10 +136,10 @@ namespace BraviLor.Scripts.ViewModels
         
         private async void InitializeFilterViewModel()
         {
-            List<Plot> plots = await _plotsService.Get(_appViewModel.RootDevelopmentInfo);
+            List<Plot> plots = await _plotsService.Get(_appViewModel.ActiveDevelopmentInfo);
             _plotList = plots ?? new List<Plot>();
             Plots = plots;
-            PlotContainers = await _rootPlotContainersService.Get(_appViewModel.RootDevelopmentInfo);
+            PlotContainers = await _rootPlotContainersService.Get(_appViewModel.ActiveDevelopmentInfo);
             CalculatePriceAndBedroomLimits();
             await FillStatusFiltersArray();
             CheckContainersAreInFilterBoundary();
@@ -200,7 +203,7 @@ namespace BraviLor.Scripts.ViewModels
         private async UniTask FillStatusFiltersArray()
         {
             StatusFilters = new List<PlotStatusFilter>();
-            Theme theme = await _themeService.Get(_appViewModel.RootDevelopmentInfo);
+            Theme theme = await _themeService.Get(_appViewModel.ActiveDevelopmentInfo);
             
             foreach (AvailabilityStatusTheme themePlotStatuse in theme.AvailabilityStatusThemeList)
             {
@@ -290,8 +293,12 @@ namespace BraviLor.Scripts.ViewModels
 
         private async UniTaskVoid LateUpdate()
         {
-            await UniTask.Delay(TimeSpan.FromSeconds(1), cancellationToken: _cancellationTokenSource.Token);
-            OnFilterUpdateTick();
+            CancellationToken token = _cancellationTokenSource.Token;
+            while (!token.IsCancellationRequested)
+            {
+                await UniTask.Delay(TimeSpan.FromSeconds(1), cancellationToken: token);
+                OnFilterUpdateTick();
+            }
         }
     }
 }

@@ -127,8 +127,8 @@ namespace BraviLor.Scripts.Models.ApiModel
                 {
                     Description = "Total",
                     HasDisclaimer = false,
-                    ImperalDimensions = type.ImperialArea + " sq.ft",
-                    MetricDimensions = type.MetricArea + " sq.m",
+                    ImperalDimensions = string.IsNullOrEmpty(type.ImperialArea) ? "" : type.ImperialArea + " sq.ft",
+                    MetricDimensions = string.IsNullOrEmpty(type.MetricArea) ? "" : type.MetricArea + " sq.m",
                     Order = 999,
                     IsTotal = true
                 };

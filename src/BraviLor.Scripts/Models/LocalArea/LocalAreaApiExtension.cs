@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using BraviLor.Scripts.Client;
 using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Models.App;
@@ -16,8 +17,8 @@ namespace BraviLor.Scripts.Models.LocalArea
         {
             var apiModel = new LocalArea();
             apiModel.Style = input.BingMapStyle;
-            apiModel.CenterLatitude = double.Parse(input.Latitude);
-            apiModel.CenterLongitude = double.Parse(input.Longitude);
+            apiModel.CenterLatitude = double.Parse(input.Latitude, CultureInfo.InvariantCulture);
+            apiModel.CenterLongitude = double.Parse(input.Longitude, CultureInfo.InvariantCulture);
             apiModel.ZoomLevel = input.ZoomLevel;
 
             apiModel.Categories = input.LocalAreaCategories.ConvertAll(LocalAreaCategoryConverter);
@@ -32,7 +33,7 @@ namespace BraviLor.Scripts.Models.LocalArea
             viewModel.Name = input.Name;
 
             var basicGeoposition = new BasicGeoposition
-            { Latitude = double.Parse(input.Latitude), Longitude = double.Parse(input.Longitude) };
+            { Latitude = double.Parse(input.Latitude, CultureInfo.InvariantCulture), Longitude = double.Parse(input.Longitude, CultureInfo.InvariantCulture) };
 
             viewModel.Location = new PortablePoint(basicGeoposition.Latitude, basicGeoposition.Longitude);
             viewModel.AnchorPortablePoint = new PortablePoint(0.5, 1);

@@ -54,7 +54,6 @@ namespace BraviLor.Scripts.Models.Property
         public static IEnumerable<Plot> AllSubPlots(this PlotContainer container)
         {
             if (container == null) yield break;
-            if (container.SubPlotContainers == null) yield break;
 
             foreach (var subContainer in container.AllSubContainers())
             {

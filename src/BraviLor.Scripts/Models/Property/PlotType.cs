@@ -22,6 +22,9 @@ namespace BraviLor.Scripts.Models.Property
 
         private void SetIsMetricToDimensionListElements(bool value)
         {
+            if (Dimensions == null)
+                return;
+
             foreach (var dimension in Dimensions)
             {
                 dimension.IsMetric = value;

@@ -43,7 +43,7 @@ namespace BraviLor.Scripts.ViewModels
         public async UniTask Init()
         {
             DevelopmentInfo devInfo = _applicationViewModel.ActiveDevelopmentInfo;
-            _plotListingSettingsList = await _getPlotListingSettingsService.Get(devInfo);
+            PlotListingSettingsList = await _getPlotListingSettingsService.Get(devInfo);
             Plots = _filterViewModel.Plots;
         }
 
