@@ -224,6 +224,27 @@ namespace BraviLor.Tests
         }
 
         [Fact]
+        public void AGalleryWhoseAssetsAreNotAListOpensItsPages()
+        {
+            Wall();
+            foreach (var gallery in Object.FindObjectOfType<WallModeCanvasView>().ViewModel.Galleries) gallery.Assets = gallery.Assets.ToArray();
+            Open("Gallery");
+            Assert.Equal(2, One<GalleryContainerView>().GetComponentsInChildren<GalleryPage>().Length);
+        }
+
+        [Fact]
+        public void DestroyingOneContainerLeavesAnotherContainersAnimationRunning()
+        {
+            Wall();
+            Open("Website", "Welcome");
+            var image = One<ImageContainerView>();
+            image.ToggleFullscreen();
+            Object.Destroy(One<WebContainerView>().gameObject);
+            World.Wait(1);
+            Near(new Rect(0, 0, 1920, 1080), On(image));
+        }
+
+        [Fact]
         public void GalleryPagesHoldSixThumbnailsSoSevenItemsMakeTwoPagesAndTwelveTwoFullOnes()
         {
             var scene = Wall();

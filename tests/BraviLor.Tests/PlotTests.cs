@@ -1,11 +1,15 @@
 using BraviLor.Player;
+using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Models.ApiModel;
 using BraviLor.Scripts.Models.Customer;
 using BraviLor.Scripts.Models.Property;
 using BraviLor.Scripts.Services;
 using BraviLor.Scripts.ViewModels;
+using BraviLor.Scripts.Views;
 using Newtonsoft.Json;
+using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace BraviLor.Tests
 {
@@ -231,6 +235,37 @@ namespace BraviLor.Tests
             World.Tap("Price");
             World.Tap("Parking");
             Assert.Equal(row, Rows()[0].Select(c => c.Text));
+        }
+
+        [Fact]
+        public void PlotHeaderSortsByNumberAndANonNumericNumberDoesNotStopTheSort()
+        {
+            OpenList(() => Plots()[12].Number = "2A");
+            World.Tap("Price");
+            World.Tap("Plot");
+            Assert.Equal(new[] { "2A", "1", "3", "4", "5", "6", "7" }, Numbers());
+        }
+
+        [Fact]
+        public void AVideoPageFinishesLoadingWhenItsFileCannotBeOpened()
+        {
+            OpenList();
+            World.Tap("2");
+            var load = Object.FindObjectOfType<PlotDetailVideo>().LoadMedia(new CachedAsset { CachedUrl = Path.Combine(World.Data, "missing.mp4") });
+            World.Run(() => load.GetAwaiter().IsCompleted, 5);
+        }
+
+        [Fact]
+        public void AnImagePageDestroyedWhileItsTextureLoadsShowsAndKeepsNoNewTexture()
+        {
+            OpenList();
+            World.Tap("2");
+            var page = Object.FindObjectOfType<PlotDetailImage>();
+            var images = page.GetComponentsInChildren<RawImage>();
+            var load = page.LoadMedia(new CachedAsset { CachedUrl = Directory.GetFiles(World.Data, "*.png", SearchOption.AllDirectories)[0] });
+            Object.DestroyImmediate(page.gameObject);
+            World.Run(() => load.GetAwaiter().IsCompleted, 5);
+            Assert.All(images, i => Assert.True(i.texture == null));
         }
 
         [Fact]

@@ -161,6 +161,17 @@ namespace BraviLor.Tests
         }
 
         [Fact]
+        public void ADestroyedCircularMenuNoLongerTakesTaps()
+        {
+            World.WallMode(circularMenu: true);
+            var centre = At("MainButton/Disc").Centre;
+            TapAt(centre);
+            Object.Destroy(Object.FindObjectOfType<CircularFloatingNavigation>().gameObject);
+            TapAt(centre + 165 * 67.5f.DegreeToPolarCoords());
+            Assert.Null(Object.FindObjectOfType<ImageContainerView>());
+        }
+
+        [Fact]
         public void CircularSliceIsChosenByTheTapsAngleFromZeroTo360AndOnlyWhileTheMenuIsOpen()
         {
             World.WallMode(circularMenu: true);

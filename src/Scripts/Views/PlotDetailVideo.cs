@@ -59,7 +59,7 @@ namespace BraviLor.Scripts.Views
 
             mediaPlayer.OpenMedia(MediaPathType.AbsolutePathOrURL, asset.CachedUrl, false);
 
-            while (!mediaPlayer.Control.CanPlay())
+            while (!mediaPlayer.Control.CanPlay() && mediaPlayer.Control.GetLastError() == ErrorCode.None)
             {
                 await UniTask.Yield();
             }

@@ -36,6 +36,7 @@ namespace RenderHeads.Media.AVProVideo
         void Pause();
         void SetVolume(float volume);
         float GetVolume();
+        ErrorCode GetLastError();
     }
 
     public interface IMediaInfo
@@ -52,6 +53,7 @@ namespace RenderHeads.Media.AVProVideo
         bool _opening, _autoPlay, _ready, _playing, _started;
         int _width, _height;
         float _volume = 1f;
+        ErrorCode _error;
 
         internal BaseMediaPlayer(MediaPlayer owner) => Owner = owner;
 
@@ -60,6 +62,7 @@ namespace RenderHeads.Media.AVProVideo
             Path = path; _opening = true; _autoPlay = autoPlay;
             _ready = _playing = _started = false;
             _width = _height = 0;
+            _error = ErrorCode.None;
         }
 
         public bool CanPlay() => _ready;
@@ -69,6 +72,7 @@ namespace RenderHeads.Media.AVProVideo
         public void Pause() { _playing = false; _autoPlay = false; }
         public void SetVolume(float volume) => _volume = Mathf.Clamp01(volume);
         public float GetVolume() => _volume;
+        public ErrorCode GetLastError() => _error;
         public int GetVideoWidth() => _ready ? _width : 0;
         public int GetVideoHeight() => _ready ? _height : 0;
 
@@ -107,7 +111,11 @@ namespace RenderHeads.Media.AVProVideo
             catch (ImageProcessingException) { return false; }
         }
 
-        void Raise(MediaPlayerEvent.EventType type, ErrorCode error = ErrorCode.None) => Events.Invoke(Owner, type, error);
+        void Raise(MediaPlayerEvent.EventType type, ErrorCode error = ErrorCode.None)
+        {
+            if (type == MediaPlayerEvent.EventType.Error) _error = error;
+            Events.Invoke(Owner, type, error);
+        }
     }
 
     public class MediaPlayer : MonoBehaviour

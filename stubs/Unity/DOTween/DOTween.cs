@@ -14,7 +14,7 @@ namespace DG.Tweening
     public abstract class Tween
     {
         internal static readonly List<Tween> All = new();
-        internal readonly object target;
+        internal object target;
         internal float duration, delay, elapsed;
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
@@ -108,17 +108,11 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
     }
 
     public static class DOTween
     {
-        public static int KillAll(bool complete = false)
-        {
-            var all = Tween.All.ToArray();
-            foreach (var t in all) t.Kill(complete);
-            return all.Length;
-        }
-
         internal static int Kill(object target, bool complete)
         {
             var found = Tween.All.FindAll(t => ReferenceEquals(t.target, target));

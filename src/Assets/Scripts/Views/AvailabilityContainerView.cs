@@ -175,7 +175,7 @@ namespace BraviLor.Scripts.Views
                     LoadPlots();
                     break;
                 case PlotListingPropertyType.PlotNumber:
-                    Plots = Plots.OrderBy(x => int.Parse(x.Number)).ToList();
+                    Plots = Plots.OrderBy(x => int.TryParse(x.Number, out var number) ? number : 0).ToList();
                     LoadPlots();
                     break;
                 case PlotListingPropertyType.NumberOfBeds:

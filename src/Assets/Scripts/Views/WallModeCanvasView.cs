@@ -157,7 +157,7 @@ namespace BraviLor.Scripts.Views
             var viewModel = ServiceLocator.Instance.GalleryContainerViewModel;
 
             viewModel.GalleryTitle = navigationItem.Name;
-            viewModel.NavigationItems = (List<NavigationItem>)(object)gallery.Assets;
+            viewModel.NavigationItems = gallery.Assets.ToList();
 
             view.Init(viewModel);
 

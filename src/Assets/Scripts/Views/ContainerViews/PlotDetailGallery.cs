@@ -88,6 +88,7 @@ namespace BraviLor.Scripts.Views
         private void OnDestroy()
         {
             scrollRect.OnItemSelected -= OnItemSelected;
+            _alignmentTween?.Kill();
         }
     }
 }

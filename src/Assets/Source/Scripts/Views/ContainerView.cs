@@ -372,14 +372,14 @@ namespace BraviLor.Scripts.Views
             CancellationToken cancellationToken = default, Ease easing = Ease.InOutSine)
         {
             var tweener = DOVirtual.Vector3(Size, destination, duration, value => Size = value);
-            await tweener.SetEase(easing).ToUniTask(cancellationToken: cancellationToken);
+            await tweener.SetEase(easing).SetTarget(this).ToUniTask(cancellationToken: cancellationToken);
         }
 
         public async UniTask AnimateToPosition(Vector2 destination, float duration,
             CancellationToken cancellationToken = default, Ease easing = Ease.InOutSine)
         {
             var tweener = DOVirtual.Vector3(Position, destination, duration, value => Position = value);
-            await tweener.SetEase(easing).ToUniTask(cancellationToken: cancellationToken);
+            await tweener.SetEase(easing).SetTarget(this).ToUniTask(cancellationToken: cancellationToken);
         }
 
         public async UniTask AnimateToAngle(float destination, float duration,
@@ -388,14 +388,14 @@ namespace BraviLor.Scripts.Views
             var tweener = DOVirtual.Float(Angle, RectTransformUtilityExtension.ClosestDestinationDegrees(destination, Angle),
                 duration, value => Angle = value);
 
-            await tweener.SetEase(easing).ToUniTask(cancellationToken: cancellationToken);
+            await tweener.SetEase(easing).SetTarget(this).ToUniTask(cancellationToken: cancellationToken);
         }
 
         public async UniTask AnimateToOpacity(float destination, float duration,
             CancellationToken cancellationToken = default, Ease easing = Ease.OutQuad)
         {
             var tweener = DOVirtual.Float(_canvasGroup.alpha, destination, duration, value => _canvasGroup.alpha = value);
-            await tweener.SetEase(easing).ToUniTask(cancellationToken: cancellationToken);
+            await tweener.SetEase(easing).SetTarget(this).ToUniTask(cancellationToken: cancellationToken);
         }
 
         #endregion
@@ -458,7 +458,7 @@ namespace BraviLor.Scripts.Views
             toolbar.ButtonReleased -= OnButtonRelease;
             _rotationCancellation.Cancel();
             _rotationCancellation.Dispose();
-            DOTween.KillAll(false);
+            this.DOKill(false);
         }
     }
 }

@@ -55,6 +55,11 @@ public class CircularFloatingNavigation : FloatingNavigationBase
         
         GetComponent<CircleCollider2D>().radius = outerRadius;
     }
+
+    private void OnDestroy()
+    {
+        LeanTouch.OnFingerTap -= OnFingerTap;
+    }
     
     protected override void OnThemeChange(MenuTheme currentTheme)
     {
@@ -213,7 +218,7 @@ public class CircularFloatingNavigation : FloatingNavigationBase
 
         foreach (var line in _lines)
         {
-            DestroyImmediate(line);
+            DestroyImmediate(line.gameObject);
         }
 
         _lines.Clear();
