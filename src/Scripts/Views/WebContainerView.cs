@@ -20,10 +20,11 @@ namespace BraviLor.Scripts.Views
         [SerializeField]
         private Image loadingImage;
 
+        private string _targetUrl;
         public string TargetUrl
         {
-            get => canvasWebViewPrefab.InitialUrl;
-            set => LoadUrl(value);
+            get => _targetUrl;
+            set { _targetUrl = value; LoadUrl(value); }
         }
 
         protected override void AddBindings()

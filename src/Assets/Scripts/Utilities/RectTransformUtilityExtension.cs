@@ -24,7 +24,7 @@ namespace BraviLor.Scripts.Utilities
 
         public static float SnapAngle(this float angle, float snapDegrees = 90f)
         {
-            var remainder = angle % snapDegrees;
+            var remainder = (angle % snapDegrees + snapDegrees) % snapDegrees;
             if (remainder > snapDegrees * 0.5f) // snap up
             {
                 return angle + snapDegrees - remainder;

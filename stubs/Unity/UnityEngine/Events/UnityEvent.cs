@@ -21,6 +21,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> _calls = new();
         public void AddListener(UnityAction<T0> call) => _calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => _calls.Remove(call);
         public void Invoke(T0 a0) { foreach (var c in _calls.ToArray()) c(a0); }
     }
 

@@ -19,7 +19,7 @@ namespace BraviLor.Scripts.Views
         public CachedAsset ImageAsset
         {
             get => _imageAsset;
-            set => LoadImage(value).Forget();
+            set { _imageAsset = value; LoadImage(value).Forget(); }
         }
 
         private readonly CancellationTokenSource _cancellationTokenSource = new();

@@ -51,7 +51,7 @@ namespace BraviLor.Scripts.Views
             set
             {
                 _plot = value;
-                if (_dimensionRows == null || _dimensionRows.Count == 0) InstantiateDimensionTexts();
+                if ((_dimensionRows == null || _dimensionRows.Count == 0) && _totalRow == null) InstantiateDimensionTexts();
                 SetTexts();
             }
         }

@@ -85,6 +85,7 @@ public class VideoContainerView : ContainerView
 
         mediaPlayer.Control.SetVolume(0.1f);
         toolbar.SetVolume(mediaPlayer.Control.GetVolume());
+        toolbar.VolumeChanged -= OnVolumeChanged;
         toolbar.VolumeChanged += OnVolumeChanged;
     }
 
