@@ -4,7 +4,7 @@ using System.Collections.Generic;
 public static class IoC
 {
     private static readonly Dictionary<Type, (Type, bool)> Registration = new Dictionary<Type, (Type, bool)>();
-    private static readonly Dictionary<Type, (object, bool)> Rot = new Dictionary<Type, (object, bool)>();
+    private static readonly Dictionary<Type, (object, bool)> Instances = new Dictionary<Type, (object, bool)>();
     private static readonly object[] EmptyArguments = Array.Empty<object>();
     private static readonly object SyncLock = new object();
 
@@ -17,8 +17,8 @@ public static class IoC
                 throw new Exception("Type not registered." + nameof(type));
             }
 
-            if (Registration[type].Item2 && Rot.ContainsKey(type))
-                return Rot[type].Item1;
+            if (Registration[type].Item2 && Instances.ContainsKey(type))
+                return Instances[type].Item1;
 
             var currentType = Registration[type].Item1 ?? type;
             var ctors = currentType.GetConstructors();
@@ -31,7 +31,7 @@ public static class IoC
 
             if (parameters.Length == 0)
             {
-                Rot[type] = (ctor.Invoke(EmptyArguments), Registration[type].Item2);
+                Instances[type] = (ctor.Invoke(EmptyArguments), Registration[type].Item2);
             }
             else
             {
@@ -42,10 +42,10 @@ public static class IoC
                     arguments[p.Position] = Resolve(p.ParameterType);
                 }
 
-                Rot[type] = (ctor.Invoke(arguments), Registration[type].Item2);
+                Instances[type] = (ctor.Invoke(arguments), Registration[type].Item2);
             }
 
-            return Rot[type].Item1;
+            return Instances[type].Item1;
         }
     }
 

@@ -50,7 +50,7 @@ namespace BraviLor.Tests
             foreach (var e in new[] { "OnFingerDown", "OnFingerUp", "OnFingerTap", "OnGesture" })
                 typeof(Lean.Touch.LeanTouch).GetField(e, BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
             _ = ServiceLocator.Instance;
-            ((System.Collections.IDictionary)typeof(IoC).GetField("Rot", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
+            ((System.Collections.IDictionary)typeof(IoC).GetField("Instances", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!).Clear();
             var folder = Directory.CreateTempSubdirectory("bravilor").FullName;
             Application.persistentDataPath = data ?? Path.Combine(folder, "data");
             Application.streamingAssetsPath = Path.Combine(folder, "StreamingAssets");

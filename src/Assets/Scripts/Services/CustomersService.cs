@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Models.Customer;
 using BraviLor.Scripts.ViewModels;
 using Debug = System.Diagnostics.Debug;
@@ -29,7 +30,7 @@ namespace BraviLor.Scripts.Services
         public async Task<CreateCustomerApiResult> CreateCustomer(string email, string name, string surname,
             string developmentRegistrationKey)
         {
-            var requestUriString = _settingsService.AppSettings.ApiUrl + "v2/CreateCustomer";
+            var requestUriString = _settingsService.AppSettings.ApiUrl + Constants.Routes.CreateCustomer;
 
             var webClient = new HttpClient();
             webClient.DefaultRequestHeaders.Add("Registration-Key", developmentRegistrationKey);

@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Models.Customer;
 using UnityEngine;
 using Debug = System.Diagnostics.Debug;
@@ -33,7 +34,7 @@ namespace BraviLor.Scripts.Services
         public async Task<GetCustomerFavouritesApiResult> GetCustomerFavourites(string email, string registrationKey)
         {
             var apiResult = new GetCustomerFavouritesApiResult {Favourites = new List<int>()};
-            var requestUriString = _settingsService.AppSettings.ApiUrl + "v2/GetCustomerFavourites/" + Uri.EscapeDataString(email);
+            var requestUriString = _settingsService.AppSettings.ApiUrl + Constants.Routes.GetCustomerFavourites + "/" + Uri.EscapeDataString(email);
 
             var webClient = new HttpClient();
             webClient.DefaultRequestHeaders.Add("Registration-Key", registrationKey);
@@ -61,7 +62,7 @@ namespace BraviLor.Scripts.Services
 
         public async Task<bool> AddPlotsToFavourites(string email, List<int> plotIds, string registrationKey)
         {
-            var requestUriString = _settingsService.AppSettings.ApiUrl + "v2/AddPlotsCustomerFavourites";
+            var requestUriString = _settingsService.AppSettings.ApiUrl + Constants.Routes.AddPlotsCustomerFavourites;
 
             var plotFavorites = new PlotFavouritesPayload
             {
@@ -88,7 +89,7 @@ namespace BraviLor.Scripts.Services
 
         public async Task<bool> RemovePlotsFromFavourites(string email, List<int> plotIds, string registrationKey)
         {
-            var requestUriString = _settingsService.AppSettings.ApiUrl + "v2/ClearPlotsFromCustomerFavourites";
+            var requestUriString = _settingsService.AppSettings.ApiUrl + Constants.Routes.ClearPlotsFromCustomerFavourites;
             
             var plotFavorites = new PlotFavouritesPayload
             {
@@ -123,7 +124,7 @@ namespace BraviLor.Scripts.Services
         
         public async Task<bool> ClearFavourites(string email, string registrationKey)
         {
-            var requestUriString = _settingsService.AppSettings.ApiUrl + "v2/ClearPlotsFromCustomerFavourites";
+            var requestUriString = _settingsService.AppSettings.ApiUrl + Constants.Routes.ClearPlotsFromCustomerFavourites;
             
             var plotFavorites = new ClearFavouritesPayload {Email = email};
             

@@ -57,7 +57,7 @@ namespace BraviLor.Scripts.Services
         {
             var id = developmentInfo.Id;
             var requestUriString =
-                _settingsService.AppSettings.ApiUrl + "api/v1/GetDevelopmentSettings" +
+                _settingsService.AppSettings.ApiUrl + Constants.Routes.GetDevelopmentSettings +
                 $"/{id}/{_settingsService.AppSettings.IgnoreLockState}";
 
             var webClient = new System.Net.Http.HttpClient();
@@ -84,8 +84,7 @@ namespace BraviLor.Scripts.Services
         private DevelopmentSettings Parse(string str)
         {
             var apiModel = JsonConvert.DeserializeObject<DevelopmentSettingsResultModel>(str);
-            var devSettings = apiModel.FromAPI();
-            return devSettings;
+            return apiModel.FromAPI();
         }
     }
 }

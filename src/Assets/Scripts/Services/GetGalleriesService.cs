@@ -44,7 +44,7 @@ namespace BraviLor.Scripts.Services
         private async Task<List<Gallery>> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var requestUriString = $"{_settingsService.AppSettings.ApiUrl}{"api/v1/GetGalleries"}/{developmentId}" +
+            var requestUriString = $"{_settingsService.AppSettings.ApiUrl}{Constants.Routes.GetGalleries}/{developmentId}" +
                                    $"/{_settingsService.AppSettings.IgnoreLockState}";
             var webClient = new HttpClient();
             webClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);

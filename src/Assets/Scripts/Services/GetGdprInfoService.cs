@@ -44,7 +44,7 @@ namespace BraviLor.Scripts.Services
         private async Task<GdprInfo> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var requestUriString = $"{_settingsService.AppSettings.ApiUrl}{"api/v1/GetGdprInformation"}/{developmentId}";
+            var requestUriString = $"{_settingsService.AppSettings.ApiUrl}{Constants.Routes.GetGdprInformation}/{developmentId}";
             var webClient = new HttpClient();
             webClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             try

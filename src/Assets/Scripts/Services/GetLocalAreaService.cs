@@ -50,7 +50,7 @@ namespace BraviLor.Scripts.Services
         private async Task<LocalArea> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var requestUriString = $"{_settingsService.AppSettings.ApiUrl}{"api/v1/GetLocalArea"}/{developmentId}" +
+            var requestUriString = $"{_settingsService.AppSettings.ApiUrl}{Constants.Routes.GetLocalArea}/{developmentId}" +
                                    $"/{_settingsService.AppSettings.IgnoreLockState}";
             
             var webClient = new HttpClient();

@@ -58,7 +58,7 @@ namespace BraviLor.Scripts.Services
                     ? 2
                     : 1;
             var requestUriString =
-                $"{_settingsService.AppSettings.ApiUrl}{"api/v1/GetMenuItems"}/{developmentId}/{deviceType}" +
+                $"{_settingsService.AppSettings.ApiUrl}{Constants.Routes.GetMenuItems}/{developmentId}/{deviceType}" +
                 $"/{_settingsService.AppSettings.IgnoreLockState}";
             var webClient = new HttpClient();
             webClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
@@ -80,7 +80,7 @@ namespace BraviLor.Scripts.Services
 
         private static NavigationItem Parse(string returnStr)
         {
-            var tmp = new NavigationItem
+            var root = new NavigationItem
             {
                 SubNodes = new System.Collections.Generic.List<NavigationItem>(),
                 Id = 0,
@@ -91,10 +91,10 @@ namespace BraviLor.Scripts.Services
             var apiResult = JsonConvert.DeserializeObject<System.Collections.Generic.List<MenuItemApiResultModel>>(returnStr);
 
             if (apiResult == null)
-                return tmp;
-            foreach (var m in apiResult) tmp.SubNodes.Add(m.FromApi());
+                return root;
+            foreach (var m in apiResult) root.SubNodes.Add(m.FromApi());
 
-            return tmp;
+            return root;
         }
     }
 }

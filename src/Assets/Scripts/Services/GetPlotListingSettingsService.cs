@@ -49,7 +49,7 @@ namespace BraviLor.Scripts.Services
         {
             var developmentId = developmentInfo.Id;
             var requestUriString =
-                $"{_settingsService.AppSettings.ApiUrl}{"api/v1/GetPlotListingSettings"}/{developmentId}";
+                $"{_settingsService.AppSettings.ApiUrl}{Constants.Routes.GetPlotListingSettings}/{developmentId}";
             var webClient = new HttpClient();
             webClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             string returnStr;

@@ -34,12 +34,12 @@ namespace BraviLor.Scripts.Services
             if (_plots.ContainsKey(developmentId))
                 return _plots[developmentId];
 
-            var plot = _settingsService.AppSettings.IsLoadingFromCache
+            var plots = _settingsService.AppSettings.IsLoadingFromCache
                 ? await GetFromLocal(developmentId)
                 : await GetFromWebApi(developmentInfo);
 
-            _plots.Add(developmentId, plot);
-            return plot;
+            _plots.Add(developmentId, plots);
+            return plots;
         }
         
         private async Task<List<Plot>> GetFromLocal(int developmentId)
@@ -51,7 +51,7 @@ namespace BraviLor.Scripts.Services
         private async Task<List<Plot>> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
             var developmentId = developmentInfo.Id;
-            var requestUriString = $"{_settingsService.AppSettings.ApiUrl}{"api/v1/GetPlots"}/{developmentId}" +
+            var requestUriString = $"{_settingsService.AppSettings.ApiUrl}{Constants.Routes.GetPlots}/{developmentId}" +
                                    $"/{_settingsService.AppSettings.IgnoreLockState}";
             var webClient = new HttpClient();
             webClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);

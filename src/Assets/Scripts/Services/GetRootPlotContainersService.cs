@@ -14,12 +14,12 @@ namespace BraviLor.Scripts.Services
     {
     }
 
-    public class GetRootPlotContainersServiceService : IGetRootPlotContainersService
+    public class GetRootPlotContainersService : IGetRootPlotContainersService
     {
         private readonly IFileUtility _fileUtility;
         private readonly SettingsService _settingsService;
 
-        public GetRootPlotContainersServiceService(IFileUtility fileUtility, SettingsService settingsService)
+        public GetRootPlotContainersService(IFileUtility fileUtility, SettingsService settingsService)
         {
             _fileUtility = fileUtility;
             _settingsService = settingsService;
@@ -54,7 +54,7 @@ namespace BraviLor.Scripts.Services
         {
             var developmentId = developmentInfo.Id;
             var requestUriString =
-                $"{_settingsService.AppSettings.ApiUrl}{"api/v1/GetPlotsContainer"}/{developmentId}" +
+                $"{_settingsService.AppSettings.ApiUrl}{Constants.Routes.GetPlotsContainer}/{developmentId}" +
                 $"/{_settingsService.AppSettings.IgnoreLockState}";
             var webClient = new HttpClient();
             webClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
@@ -79,7 +79,7 @@ namespace BraviLor.Scripts.Services
             if (apiResult == null)
                 return plotContainers;
 
-            foreach (var plot in apiResult) plotContainers.Add(plot.FromApi());
+            foreach (var container in apiResult) plotContainers.Add(container.FromApi());
 
             return plotContainers;
         }

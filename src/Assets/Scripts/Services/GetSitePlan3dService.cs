@@ -48,7 +48,7 @@ namespace BraviLor.Scripts.Services
 
         private async Task<List<Siteplan3D> > GetFromWebApi(DevelopmentInfo developmentInfo)
         {
-            var apiResult =
+            var requestUriString =
                 $"{_settingsService.AppSettings.ApiUrl}{Constants.Routes.Get3DSitePlan}/{developmentInfo.Id}" +
                 $"/{_settingsService.AppSettings.IgnoreLockState}";
 
@@ -56,7 +56,7 @@ namespace BraviLor.Scripts.Services
             webClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             try
             {
-                var data = await webClient.GetStringAsync(apiResult);
+                var data = await webClient.GetStringAsync(requestUriString);
                 var parsedData = Parse(data);
 
                 if (!developmentInfo.LockStatus)
@@ -76,15 +76,13 @@ namespace BraviLor.Scripts.Services
         private async Task<List<Siteplan3D>>  GetFromLocal(int developmentId)
         {
             var data = await _fileUtility.LoadTextFromFile($"{developmentId}/{FileName}");
-            var plotList = Parse(data);
-            return plotList;
+            return Parse(data);
         }
 
         private List<Siteplan3D> Parse(string returnStr)
         {
             var apiModel = JsonConvert.DeserializeObject<List<ThreeDSitePlanApiResultModel>>(returnStr);
-            var plotList = apiModel?.Select(model => model.FromApi()).ToList();
-            return plotList;
+            return apiModel?.Select(model => model.FromApi()).ToList();
         }
     }
 }

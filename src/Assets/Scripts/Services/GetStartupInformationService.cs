@@ -37,38 +37,37 @@ namespace BraviLor.Scripts.Services
                 return _rootDevelopmentInfos[key];
             }
 
-            var developmentGroupInfo = _settingsService.AppSettings.IsLoadingFromCache
+            var rootDevelopmentInfo = _settingsService.AppSettings.IsLoadingFromCache
                 ? await GetFromLocal(developmentInfo.Id)
                 : await GetFromWebApi(developmentInfo);
 
-            developmentGroupInfo.Id = developmentInfo.Id;
-            _rootDevelopmentInfos.Add(key, developmentGroupInfo);
+            rootDevelopmentInfo.Id = developmentInfo.Id;
+            _rootDevelopmentInfos.Add(key, rootDevelopmentInfo);
 
-            return developmentGroupInfo;
+            return rootDevelopmentInfo;
         }
 
         private async Task<RootDevelopmentInfo> GetFromLocal(int developmentId)
         {
             var data = await _fileUtility.LoadTextFromFile($"{developmentId}/{FileName}");
-            var developmentInfo = Parse(data);
-            return developmentInfo;
+            return Parse(data);
         }
 
-        private async Task<RootDevelopmentInfo> GetFromWebApi(DevelopmentInfo rootDevelopmentInfo)
+        private async Task<RootDevelopmentInfo> GetFromWebApi(DevelopmentInfo developmentInfo)
         {
-            var developmentId = rootDevelopmentInfo.Id;
+            var developmentId = developmentInfo.Id;
 
-            var apiResult = _settingsService.AppSettings.ApiUrl +
-                            $"{Constants.Routes.GetStartupInformation}/{developmentId}";
+            var requestUriString = _settingsService.AppSettings.ApiUrl +
+                                   $"{Constants.Routes.GetStartupInformation}/{developmentId}";
 
             var webClient = new HttpClient();
-            webClient.DefaultRequestHeaders.Add("Registration-Key", rootDevelopmentInfo.RegistrationKey);
+            webClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             try
             {
-                var data = await webClient.GetStringAsync(apiResult);
+                var data = await webClient.GetStringAsync(requestUriString);
                 var startupInfo = Parse(data);
 
-                await _fileUtility.SaveTextToLocalFile(data, $"{rootDevelopmentInfo.Id}/{FileName}");
+                await _fileUtility.SaveTextToLocalFile(data, $"{developmentInfo.Id}/{FileName}");
 
                 return startupInfo;
             }

@@ -55,20 +55,20 @@ namespace BraviLor.Scripts.Services
         {
             var developmentId = developmentInfo.Id;
 
-            var apiResult =
+            var requestUriString =
                 $"{_settingsService.AppSettings.ApiUrl}{Constants.Routes.GetStyle}/{developmentId}" +
                 $"/{_settingsService.AppSettings.IgnoreLockState}";
 
             var webClient = new HttpClient();
             webClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
 
-            Theme themeVo;
+            Theme theme;
 
             try
             {
-                var returnStr = await webClient.GetStringAsync(apiResult);
+                var returnStr = await webClient.GetStringAsync(requestUriString);
 
-                themeVo = Parse(returnStr);
+                theme = Parse(returnStr);
 
                 if (!developmentInfo.LockStatus)
                 {
@@ -81,7 +81,7 @@ namespace BraviLor.Scripts.Services
                 throw;
             }
 
-            return themeVo;
+            return theme;
         }
 
         private static Theme Parse(string data)

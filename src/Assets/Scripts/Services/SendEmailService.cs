@@ -24,7 +24,7 @@ namespace BraviLor.Scripts.Services
         public async System.Threading.Tasks.Task<bool> SendEmail(DevelopmentInfo developmentInfo, string recipient,
             string name, string surname, int[] ids, bool isSitePlan)
         {
-            var url = _settingsService.AppSettings.ApiUrl + "api/v1/SendEMail";
+            var url = _settingsService.AppSettings.ApiUrl + Constants.Routes.SendEMail;
 
             var data = new SendEmailPayload
             {
@@ -45,8 +45,8 @@ namespace BraviLor.Scripts.Services
             try
             {
                 var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
-                var rawData = await webClient.PostAsync(url, content);
-                return (int)rawData.StatusCode == 200;
+                var response = await webClient.PostAsync(url, content);
+                return (int)response.StatusCode == 200;
             }
             catch (Exception e)
             {

@@ -18,15 +18,14 @@ namespace BraviLor.Scripts.Utilities
 
         public static float LeastCommonMultiple(float a, float b)
         {
-            var result = a / GreatestCommonFactor(a, b);
-            return result * b;
+            return a / GreatestCommonFactor(a, b) * b;
         }
 
         public static float DampenFactor(float speed, float elapsed)
         {
             if (speed < 0.0) 
                 return 1;
-            return 1 - Mathf.Pow(2.7182817f, -speed * elapsed);
+            return 1 - Mathf.Pow(System.MathF.E, -speed * elapsed);
         }
     }
 }

@@ -52,7 +52,7 @@ namespace BraviLor.Scripts.ViewModels
         private readonly IFileUtility _fileUtility;
         private readonly string _localFolder;
         private bool _isCancelled;
-        private readonly CancellationTokenSource _cancellationToken;
+        private readonly CancellationTokenSource _cancellationTokenSource;
 
         private Theme _theme = new Theme();
         private readonly List<CachedAsset> _navigationItemAssets = new List<CachedAsset>();
@@ -103,7 +103,7 @@ namespace BraviLor.Scripts.ViewModels
             _developmentSettingsService = developmentSettingsService;
 
             _localFolder = UnityEngine.Application.persistentDataPath;
-            _cancellationToken = new CancellationTokenSource();
+            _cancellationTokenSource = new CancellationTokenSource();
         }
 
         public async UniTask<bool> Init()
@@ -114,7 +114,7 @@ namespace BraviLor.Scripts.ViewModels
             {
                 StatusMessage = "No Internet Connection \n Trying to Load From Local Cache";
                 _settingsService.AppSettings.IsLoadingFromCache = true;
-                await UniTask.Delay(TimeSpan.FromSeconds(1), cancellationToken: _cancellationToken.Token);
+                await UniTask.Delay(TimeSpan.FromSeconds(1), cancellationToken: _cancellationTokenSource.Token);
             }
 
             try
@@ -609,12 +609,12 @@ namespace BraviLor.Scripts.ViewModels
 
         private void CacheSitePlan3DAssets()
         {
-            var plotContainerFolder = $"{_localFolder}/{_cacheInProgressDevelopment.Id}/Siteplan3D";
-            if (!Directory.Exists(plotContainerFolder))
-                Directory.CreateDirectory(plotContainerFolder);
+            var sitePlan3DFolder = $"{_localFolder}/{_cacheInProgressDevelopment.Id}/Siteplan3D";
+            if (!Directory.Exists(sitePlan3DFolder))
+                Directory.CreateDirectory(sitePlan3DFolder);
             foreach (var sitePlan in _sitePlans3D)
             {
-                _downloadQueue.Add(new DownloadItem(sitePlan.Asset, plotContainerFolder));
+                _downloadQueue.Add(new DownloadItem(sitePlan.Asset, sitePlan3DFolder));
             }
         }
 
@@ -628,7 +628,7 @@ namespace BraviLor.Scripts.ViewModels
                 downloadProgress,
                 3,
                 10,
-                _cancellationToken.Token
+                _cancellationTokenSource.Token
             );
 
             if (!download) return false;
@@ -667,7 +667,7 @@ namespace BraviLor.Scripts.ViewModels
         public override void Destroy()
         {
             _isCancelled = true;
-            _cancellationToken.Cancel();
+            _cancellationTokenSource.Cancel();
             base.Destroy();
         }
     }

@@ -205,17 +205,17 @@ namespace BraviLor.Scripts.ViewModels
             StatusFilters = new List<PlotStatusFilter>();
             Theme theme = await _themeService.Get(_appViewModel.ActiveDevelopmentInfo);
             
-            foreach (AvailabilityStatusTheme themePlotStatuse in theme.AvailabilityStatusThemeList)
+            foreach (AvailabilityStatusTheme statusTheme in theme.AvailabilityStatusThemeList)
             {
-                if (!string.Equals(themePlotStatuse.Name, Constants.HiddenStatusName,
+                if (!string.Equals(statusTheme.Name, Constants.HiddenStatusName,
                     StringComparison.OrdinalIgnoreCase))
                 {
                     StatusFilters.Add(new PlotStatusFilter
                     {
-                        FilterName = themePlotStatuse.Name,
-                        Status = themePlotStatuse.Id,
+                        FilterName = statusTheme.Name,
+                        Status = statusTheme.Id,
                         IsOn = true,
-                        Color = themePlotStatuse.Color
+                        Color = statusTheme.Color
                     });
                     StatusFilters[^1].PropertyChanged += OnFilterStatusChanged;
                 }

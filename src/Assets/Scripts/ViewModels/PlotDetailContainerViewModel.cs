@@ -45,11 +45,11 @@ namespace BraviLor.Scripts.ViewModels
 
         public async void ToggleDimensionsUnit()
         {
-            bool newUnit = !_plot.Type.IsMetric;
+            bool isMetric = !_plot.Type.IsMetric;
             List<Plot> plots = await _getPlotsService.Get(_applicationViewModel.ActiveDevelopmentInfo);
             foreach (Plot plot in plots)
             {
-                plot.Type.IsMetric = newUnit;
+                plot.Type.IsMetric = isMetric;
             }
             
             _applicationViewModel.PlotsUpdated?.Invoke();
@@ -61,8 +61,7 @@ namespace BraviLor.Scripts.ViewModels
             if (string.IsNullOrEmpty(email)) 
                 return false;
             
-            bool task = await _favouritesService.AddPlotsToFavourites(email, new List<int>{_plot.Id}, _applicationViewModel.ActiveDevelopmentInfo.RegistrationKey);
-            return task;
+            return await _favouritesService.AddPlotsToFavourites(email, new List<int>{_plot.Id}, _applicationViewModel.ActiveDevelopmentInfo.RegistrationKey);
         }
         
         

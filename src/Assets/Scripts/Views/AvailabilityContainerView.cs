@@ -113,10 +113,10 @@ namespace BraviLor.Scripts.Views
 
             _plotPropertySize = header.GetPropertySize();
             _customPropertySize = header.CustomPropertySize();
-            foreach (var plot in _activeItems)
+            foreach (var item in _activeItems)
             {
-                plot.SetPropertySize(_plotPropertySize);
-                plot.SetCustomPropertySize(_customPropertySize);
+                item.SetPropertySize(_plotPropertySize);
+                item.SetCustomPropertySize(_customPropertySize);
             }
         }
 

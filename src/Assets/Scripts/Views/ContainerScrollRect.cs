@@ -46,8 +46,7 @@ namespace BraviLor.Scripts.Views
 
             // Force a move to the snapped position
             _snapPosition = pages[snappedIndex].rectTransform.anchoredPosition;
-            var offset = content.anchoredPosition + CalculateOffset(_snapPosition);
-            content.anchoredPosition = offset;
+            content.anchoredPosition += CalculateOffset(_snapPosition);
 
             _prevPosition = content.anchoredPosition;
         }

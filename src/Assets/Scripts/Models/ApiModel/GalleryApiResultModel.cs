@@ -14,16 +14,16 @@ namespace BraviLor.Scripts.Models.ApiModel
     {
         public static Gallery FromApi(this GalleryApiResultModel input)
         {
-            var apiModel = new Gallery();
-            apiModel.Id = input.Id;
-            apiModel.Name = input.Name;
-            apiModel.PresentationMode = (GalleryPresentationMode)input.PresentationMode;
-            apiModel.Assets = input.Assets.ConvertAll(AssetApiResultToGalleryAsset);
-            return apiModel;
+            var gallery = new Gallery();
+            gallery.Id = input.Id;
+            gallery.Name = input.Name;
+            gallery.PresentationMode = (GalleryPresentationMode)input.PresentationMode;
+            gallery.Assets = input.Assets.ConvertAll(AssetApiResultToGalleryAsset);
+            return gallery;
         }
         static NavigationItem AssetApiResultToGalleryAsset(AssetApiResultModel input)
         {
-            var apiModel = new NavigationItem
+            var navigationItem = new NavigationItem
             {
                 Type = NavigationItemType.Asset,
                 Id = input.AssetId,
@@ -34,7 +34,7 @@ namespace BraviLor.Scripts.Models.ApiModel
                     DownloadUrl = input.FileUrl
                 },
             };
-            return apiModel;
+            return navigationItem;
         }
     }
 }

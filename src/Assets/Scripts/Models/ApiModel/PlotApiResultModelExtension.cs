@@ -24,9 +24,9 @@ namespace BraviLor.Scripts.Models.ApiModel
             foreach (var s in lightIdsStringList)
             {
                 var trimmedString = s.Trim();
-                if (int.TryParse(trimmedString, out var d))
+                if (int.TryParse(trimmedString, out var lightId))
                 {
-                    lightIds.Add(d);
+                    lightIds.Add(lightId);
                 }
             }
 

@@ -29,13 +29,13 @@ namespace BraviLor.Scripts.Models.ApiModel
             };
 
             theme.AvailabilityStatusThemeList = new List<AvailabilityStatusTheme>();
-            foreach (var model1 in model.StatusList)
+            foreach (var status in model.StatusList)
             {
                 theme.AvailabilityStatusThemeList.Add(new AvailabilityStatusTheme()
                 {
-                    Color = model1.Color.ConvertFromHexCode(),
-                    Name = model1.Name,
-                    Id = model1.Id
+                    Color = status.Color.ConvertFromHexCode(),
+                    Name = status.Name,
+                    Id = status.Id
                 });
             }
 

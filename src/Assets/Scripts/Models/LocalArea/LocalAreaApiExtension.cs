@@ -15,33 +15,33 @@ namespace BraviLor.Scripts.Models.LocalArea
     {
         public static LocalArea FromApi(this LocalAreaApiResultModel input)
         {
-            var apiModel = new LocalArea();
-            apiModel.Style = input.BingMapStyle;
-            apiModel.CenterLatitude = double.Parse(input.Latitude, CultureInfo.InvariantCulture);
-            apiModel.CenterLongitude = double.Parse(input.Longitude, CultureInfo.InvariantCulture);
-            apiModel.ZoomLevel = input.ZoomLevel;
+            var localArea = new LocalArea();
+            localArea.Style = input.BingMapStyle;
+            localArea.CenterLatitude = double.Parse(input.Latitude, CultureInfo.InvariantCulture);
+            localArea.CenterLongitude = double.Parse(input.Longitude, CultureInfo.InvariantCulture);
+            localArea.ZoomLevel = input.ZoomLevel;
 
-            apiModel.Categories = input.LocalAreaCategories.ConvertAll(LocalAreaCategoryConverter);
-            apiModel.PoiList = input.POIs.ConvertAll(PoiConverter);
+            localArea.Categories = input.LocalAreaCategories.ConvertAll(LocalAreaCategoryConverter);
+            localArea.PoiList = input.POIs.ConvertAll(PoiConverter);
 
-            return apiModel;
+            return localArea;
         }
 
         static PointOfInterest PoiConverter(PoiApiResultModel input)
         {
-            var viewModel = new PointOfInterest();
-            viewModel.Name = input.Name;
+            var pointOfInterest = new PointOfInterest();
+            pointOfInterest.Name = input.Name;
 
             var basicGeoposition = new BasicGeoposition
             { Latitude = double.Parse(input.Latitude, CultureInfo.InvariantCulture), Longitude = double.Parse(input.Longitude, CultureInfo.InvariantCulture) };
 
-            viewModel.Location = new PortablePoint(basicGeoposition.Latitude, basicGeoposition.Longitude);
-            viewModel.AnchorPortablePoint = new PortablePoint(0.5, 1);
+            pointOfInterest.Location = new PortablePoint(basicGeoposition.Latitude, basicGeoposition.Longitude);
+            pointOfInterest.AnchorPortablePoint = new PortablePoint(0.5, 1);
 
-            viewModel.Address = input.Address;
-            viewModel.CategoryId = input.CategoryId.ToString();
-            viewModel.DevelopmentDistanceList = new List<DevelopmentDistanceData>();
-            return viewModel;
+            pointOfInterest.Address = input.Address;
+            pointOfInterest.CategoryId = input.CategoryId.ToString();
+            pointOfInterest.DevelopmentDistanceList = new List<DevelopmentDistanceData>();
+            return pointOfInterest;
         }
 
         static LocalAreaCategory LocalAreaCategoryConverter(LocalAreaCategoryApiResultModel input)

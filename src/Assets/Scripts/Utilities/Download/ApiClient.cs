@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Text;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
+using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Services;
 using BraviLor.Scripts.ViewModels;
 using UnityEngine;
@@ -53,7 +54,7 @@ namespace BraviLor.Scripts.Utilities.Download
             {
                 var content = new StringContent(body, Encoding.UTF8, "application/json");
                 Debug.Log("Authenticating with the server: (Attempt " + (attempt + 1) + " of " + attempts + ".)");
-                var response = await Post("AssetsApi/authenticate", content);
+                var response = await Post(Constants.Routes.Authenticate, content);
                 if (response.IsSuccessStatusCode)
                 {
                     Debug.Log("Authenticated with the server.");
@@ -87,7 +88,7 @@ namespace BraviLor.Scripts.Utilities.Download
             var requestedAssets = JsonConvert.SerializeObject(assetUrls);
             var content = new StringContent(requestedAssets, Encoding.UTF8, "application/json");
             var devInfo = _appViewModel.ActiveDevelopmentInfo;
-            var requestUri = $"AssetsApi/get-sizes/{devInfo.Id}";
+            var requestUri = $"{Constants.Routes.GetAssetSizes}/{devInfo.Id}";
             var response = await Post(requestUri, content);
 
             if (!response.IsSuccessStatusCode)
@@ -130,7 +131,7 @@ namespace BraviLor.Scripts.Utilities.Download
 
             var cachedAsset = downloadItem.cachedAsset;
             var fileName = System.IO.Path.GetFileName(cachedAsset.DownloadUrl);
-            var downloadUrl = _settingsService.AppSettings.ApiUrl + "AssetsApi/" + fileName;
+            var downloadUrl = _settingsService.AppSettings.ApiUrl + Constants.Routes.Assets + "/" + fileName;
 
             if (string.IsNullOrWhiteSpace(fileName))
             {

@@ -85,16 +85,16 @@ namespace BraviLor.Scripts.Utilities.LeanTouchHelpers
 	        
 	        foreach (var finger in fingers)
 	        {
-		        var exists = finger.TriggeredHandler;
-		        if (exists == null)
+		        var handler = finger.TriggeredHandler;
+		        if (handler == null)
 		        {
 			        continue;
 		        }
 
-		        if (!groupGesturesByHandlers.TryGetValue(exists, out var list))
+		        if (!groupGesturesByHandlers.TryGetValue(handler, out var list))
 		        {
 			        list = new List<LeanFinger>(1);
-			        groupGesturesByHandlers.Add(exists, list);
+			        groupGesturesByHandlers.Add(handler, list);
 		        }
 
 		        list.Add(finger);

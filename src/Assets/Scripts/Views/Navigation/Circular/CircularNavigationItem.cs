@@ -118,9 +118,9 @@ namespace BraviLor.Scripts.Views.Navigation.Circular
             var sum = (slice.AngRadiansStart * Mathf.Rad2Deg) + (slice.AngRadiansEnd * Mathf.Rad2Deg);
 
             var ang = (tr.rotation.eulerAngles.z - (sum * 0.5f));
-            var r2 = Quaternion.AngleAxis(ang, -Vector3.forward);
+            var rotation = Quaternion.AngleAxis(ang, -Vector3.forward);
 
-            var point = (Vector2)(r2 * new Vector3(r, 0));
+            var point = (Vector2)(rotation * new Vector3(r, 0));
 
             point += (Vector2)_parent.transform.position;
             return point;

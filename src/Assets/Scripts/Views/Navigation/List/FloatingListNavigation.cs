@@ -145,9 +145,9 @@ namespace BraviLor.Scripts.Views.Navigation.List
             Interacteble = false;
             if (_navigationItemViews.Count > 0)
             {
-                foreach (var navigationItemModel in _navigationItemViews)
+                foreach (var itemView in _navigationItemViews)
                 {
-                    navigationItemModel.Hide();
+                    itemView.Hide();
                 }
             }
 
