@@ -66,8 +66,7 @@ namespace BraviLor.Scripts.Services
         private async Task<List<Gallery>> GetFromLocal(int developmentId)
         {
             var galleriesResult = await _fileUtility.LoadTextFromFile(developmentId + "/" + FileName);
-            var galleries = Parse(galleriesResult);
-            return galleries;
+            return Parse(galleriesResult);
         }
 
         private List<Gallery> Parse(string source)

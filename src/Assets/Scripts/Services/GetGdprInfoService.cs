@@ -70,13 +70,11 @@ namespace BraviLor.Scripts.Services
             if (json == null)
                 return new GdprInfo();
 
-            var result = new GdprInfo
+            return new GdprInfo
             {
                 GdprWarningText = json.Value<string>("gdprDescriptionText"),
                 GdprConsentText = json.Value<string>("gdprConsentText")
             };
-
-            return result;
         }
     }
 }

@@ -69,11 +69,10 @@ namespace BraviLor.Scripts.Services
 
         private System.Collections.Generic.List<PlotListingSettings> Parse(string data)
         {
-            var settings = JsonConvert.DeserializeObject<System.Collections.Generic.List<PlotListingSettingsResultModel>>(data)
+            return JsonConvert.DeserializeObject<System.Collections.Generic.List<PlotListingSettingsResultModel>>(data)
                 ?.ConvertAll(PlotListingSettingsExtension.FromApi)
                 .OrderBy(s => s.Order)
                 .ToList();
-            return settings;
         }
     }
 }

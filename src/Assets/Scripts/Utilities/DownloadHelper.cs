@@ -43,9 +43,7 @@ namespace BraviLor.Scripts.Utilities
                 }
             }
 
-            var result = groupedItems.Select(group => group.First()).Where(item => !item.IsDownloadedOrNull()).ToList();
-
-            return result;
+            return groupedItems.Select(group => group.First()).Where(item => !item.IsDownloadedOrNull()).ToList();
         }
 
         public static bool IsDownloadedOrNull(this DownloadItem downloadItem)

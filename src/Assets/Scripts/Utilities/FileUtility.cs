@@ -17,8 +17,7 @@ namespace BraviLor.Scripts.Utilities
             string rawJson = await LoadTextFromFile(fileName);
             if (rawJson == null)
                 return default;
-            T readObject = JsonConvert.DeserializeObject<T>(rawJson);
-            return readObject;
+            return JsonConvert.DeserializeObject<T>(rawJson);
         }
 
         public async Task<string> LoadTextFromFile(string fileName, string root = null)
@@ -27,14 +26,12 @@ namespace BraviLor.Scripts.Utilities
             var path = root + "/" + fileName;
             if (!File.Exists(path))
                 return null;
-            var readText = await File.ReadAllTextAsync(path);
-            return readText;
+            return await File.ReadAllTextAsync(path);
         }
 
         public async Task SerializeAndSaveToLocalFile(object value, string fileName)
         {
-            string jsonObject = JsonUtility.ToJson(value);
-            await SaveTextToLocalFile(jsonObject, fileName);
+            await SaveTextToLocalFile(JsonUtility.ToJson(value), fileName);
         }
 
         public async Task SaveTextToLocalFile(string text, string fileName, string root = null)
@@ -63,8 +60,7 @@ namespace BraviLor.Scripts.Utilities
                 return null;
             }
 
-            var res = DownloadHandlerTexture.GetContent(uwr);
-            return res;
+            return DownloadHandlerTexture.GetContent(uwr);
         }
     }
 }

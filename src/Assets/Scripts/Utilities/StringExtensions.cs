@@ -51,8 +51,7 @@ namespace BraviLor.Scripts.Utilities
                 postfix = "KB";
             }
             var format = String.Format("N{0}", precision);
-            var str = value.ToString(format);
-            return str + postfix;
+            return value.ToString(format) + postfix;
         }
 
         public static string MonospaceNumbers(this string str, float monospaceSize = 20f)

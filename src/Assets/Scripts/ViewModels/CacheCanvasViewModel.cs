@@ -207,8 +207,7 @@ namespace BraviLor.Scripts.ViewModels
                     Id = _settingsService.AppSettings.DevelopmentId,
                     RegistrationKey = _settingsService.AppSettings.DevelopmentRegistrationKey
                 };
-                var rootDevelopmentInfo = await _rootDevelopmentInfoService.Get(developmentInfo);
-                return rootDevelopmentInfo;
+                return await _rootDevelopmentInfoService.Get(developmentInfo);
             }
             catch (Exception e)
             {

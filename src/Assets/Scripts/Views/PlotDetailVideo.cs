@@ -42,8 +42,7 @@ namespace BraviLor.Scripts.Views
             }
             set
             {
-                Vector2 newPivot = new Vector2(Mathf.Clamp01(value), videoRectTransform.pivot.y);
-                videoRectTransform.pivot = newPivot;
+                videoRectTransform.pivot = new Vector2(Mathf.Clamp01(value), videoRectTransform.pivot.y);
             }
         }
 

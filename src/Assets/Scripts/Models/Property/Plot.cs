@@ -31,8 +31,7 @@ namespace BraviLor.Scripts.Models.Property
                 {
                     if (Price != 0)
                     {
-                        var stringValue = $"{Currency}{Price:N0}";
-                        return stringValue;
+                        return $"{Currency}{Price:N0}";
                     }
 
                     return "-";

@@ -76,8 +76,7 @@ public class AvailabilityHeaderView : MonoBehaviour
     
     private TextMeshProUGUI CreateHeaderColumn()
     {
-        var column = Instantiate(prefab, transform);
-        return column;
+        return Instantiate(prefab, transform);
     }
 
     private readonly Dictionary<PlotListingPropertyType, TextMeshProUGUI> _columns = new Dictionary<PlotListingPropertyType, TextMeshProUGUI>();

@@ -144,8 +144,7 @@ public class AvailabilityItemView : EnhancedScrollerCellView, IPointerClickHandl
 
     private TextMeshProUGUI CreateColumn()
     {
-        var column = Instantiate(prefab, transform);
-        return column;
+        return Instantiate(prefab, transform);
     }
 
     private void SetColumnText(PlotListingPropertyType type, string value)

@@ -52,8 +52,7 @@ namespace BraviLor.Scripts.Views.Container.Gallery
             if (texture == null)
                 return;
 
-            var ratio = Mathf.Clamp((float)texture.width / texture.height, 0.001f, 1000);
-            aspectRatioFitter.aspectRatio = ratio;
+            aspectRatioFitter.aspectRatio = Mathf.Clamp((float)texture.width / texture.height, 0.001f, 1000);
             rawImage.texture = texture;
             rawImage.DOFade(1, 0.5f);
         }
