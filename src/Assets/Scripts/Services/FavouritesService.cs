@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Net;
 using System.Net.Http;
 using System.Runtime.Serialization;
 using System.Text;
@@ -78,7 +79,7 @@ namespace BraviLor.Scripts.Services
                 var content = new StringContent(JsonConvert.SerializeObject(plotFavorites), Encoding.UTF8, "application/json");
                 
                 var response = await webClient.PostAsync(requestUriString, content);
-                return ((int)response.StatusCode == 200);
+                return (response.StatusCode == HttpStatusCode.OK);
             }
             catch (Exception e)
             {
@@ -111,7 +112,7 @@ namespace BraviLor.Scripts.Services
                 };
 
                 var result = await webClient.SendAsync(request);
-                return ((int)result.StatusCode == 200);
+                return (result.StatusCode == HttpStatusCode.OK);
             }
             catch (Exception e)
             {
@@ -140,7 +141,7 @@ namespace BraviLor.Scripts.Services
                 };
 
                 var result = await webClient.SendAsync(request);
-                return ((int)result.StatusCode == 200);
+                return (result.StatusCode == HttpStatusCode.OK);
             }
             catch (Exception e)
             {

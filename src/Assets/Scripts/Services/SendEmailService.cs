@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Net;
 using System.Net.Http;
 using System.Runtime.Serialization;
 using System.Text;
@@ -46,7 +47,7 @@ namespace BraviLor.Scripts.Services
             {
                 var content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
                 var response = await webClient.PostAsync(url, content);
-                return (int)response.StatusCode == 200;
+                return response.StatusCode == HttpStatusCode.OK;
             }
             catch (Exception e)
             {

@@ -15,7 +15,7 @@ namespace BraviLor.Scripts.Utilities
                     (byte)System.Convert.ToInt32(code.Substring(1, 2), 16),
                     (byte)System.Convert.ToInt32(code.Substring(3, 2), 16),
                     (byte)System.Convert.ToInt32(code.Substring(5, 2), 16),
-                    (byte)255);
+                    255);
             }
 
             if (code.Length == 9)

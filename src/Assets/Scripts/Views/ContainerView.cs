@@ -188,7 +188,7 @@ namespace BraviLor.Scripts.Views
             PivotPoint = VectorUtility.CenterPivot;
             await UniTask.WhenAll(
                 AnimateToOpacity(1f, 0.05f, default, Ease.OutQuad),
-                AnimateToSize(size, 0.1f, default, Ease.OutQuad)
+                AnimateToSize(size, ContainerViewModel.ContainerOpenTransitionDuration, default, Ease.OutQuad)
             );
             PivotPoint = Vector2.zero;
             Size = size;
@@ -199,7 +199,7 @@ namespace BraviLor.Scripts.Views
             PivotPoint = VectorUtility.CenterPivot;
             await UniTask.WhenAll(
                 AnimateToOpacity(0, 0.05f, default, Ease.OutQuad),
-                AnimateToSize(Vector2.one, 0.2f, default, Ease.OutQuad)
+                AnimateToSize(Vector2.one, ContainerViewModel.ContainerCloseTransitionDuration, default, Ease.OutQuad)
             );
             Destroy(gameObject);
         }
@@ -228,18 +228,18 @@ namespace BraviLor.Scripts.Views
         private async UniTaskVoid AnimateToFullscreen()
         {
             await UniTask.WhenAll(
-                AnimateToSize(VectorUtility.ScreenSize, 0.3f, default, Ease.OutQuad),
-                AnimateToAngle(0, 0.3f, default, Ease.OutQuad),
-                AnimateToPosition(VectorUtility.ScreenSize * 0.5f, 0.3f, default, Ease.OutQuad)
+                AnimateToSize(VectorUtility.ScreenSize, ContainerViewModel.ContainerFullscreenTransitionDuration, default, Ease.OutQuad),
+                AnimateToAngle(0, ContainerViewModel.ContainerFullscreenTransitionDuration, default, Ease.OutQuad),
+                AnimateToPosition(VectorUtility.ScreenSize * 0.5f, ContainerViewModel.ContainerFullscreenTransitionDuration, default, Ease.OutQuad)
             );
         }
 
         private async UniTaskVoid AnimateBackFromFullscreen()
         {
             await UniTask.WhenAll(
-                AnimateToSize(_sizeCached, 0.3f, default, Ease.OutQuad),
-                AnimateToAngle(_angleCached, 0.3f, default, Ease.OutQuad),
-                AnimateToPosition(_positionCached, 0.3f, default, Ease.OutQuad)
+                AnimateToSize(_sizeCached, ContainerViewModel.ContainerFullscreenTransitionDuration, default, Ease.OutQuad),
+                AnimateToAngle(_angleCached, ContainerViewModel.ContainerFullscreenTransitionDuration, default, Ease.OutQuad),
+                AnimateToPosition(_positionCached, ContainerViewModel.ContainerFullscreenTransitionDuration, default, Ease.OutQuad)
             );
             IsFullscreen = false;
             PivotPoint = Vector2.zero;
@@ -347,7 +347,7 @@ namespace BraviLor.Scripts.Views
             {
                 var current = Mathf.Lerp(_gestureScale, 0, dampenFactor);
                 var multiply = 1 + _gestureScale - current;
-                Size = (Size * multiply).FitY(400, 600);
+                Size = (Size * multiply).FitY(ContainerViewModel.MinSize, ContainerViewModel.MaxSize);
                 _gestureScale = current;
             }
 

@@ -3,6 +3,7 @@ using Cysharp.Threading.Tasks;
 using Peppermint.DataBinding;
 using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Utilities;
+using BraviLor.Scripts.ViewModels;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -41,7 +42,7 @@ namespace BraviLor.Scripts.Views
             aspectRatioFitter.aspectRatio = aspectRatio;
 
             var size = new Vector2(_texture.width, _texture.height);
-            size = size.FitY(400, 600);
+            size = size.FitY(ContainerViewModel.MinSize, ContainerViewModel.MaxSize);
             var position = VectorUtility.ScreenSize * 0.5f;
             OpenContainer(size, position).Forget();
         }

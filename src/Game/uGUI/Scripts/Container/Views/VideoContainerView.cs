@@ -5,6 +5,7 @@ using RenderHeads.Media.AVProVideo;
 using BraviLor.Scripts.Models;
 using BraviLor.Scripts.Models.Property;
 using BraviLor.Scripts.Utilities;
+using BraviLor.Scripts.ViewModels;
 using BraviLor.Scripts.Views;
 using BraviLor.Scripts.Views.Navigation;
 using UnityEngine;
@@ -78,12 +79,12 @@ public class VideoContainerView : ContainerView
     
     private void OnMetaDataReady()
     {
-        var newSize = VectorUtility.FitY(VideoResolution, 400f, 600f);
+        var newSize = VectorUtility.FitY(VideoResolution, ContainerViewModel.MinSize, ContainerViewModel.MaxSize);
         var newPosition = VectorUtility.ClampPosition(Position, newSize, Vector2.zero, VectorUtility.ScreenSize) + newSize * 0.5f;
         
         OpenContainer(newSize, newPosition).Forget();
 
-        mediaPlayer.Control.SetVolume(0.1f);
+        mediaPlayer.Control.SetVolume(VideoContainerViewModel.DefaultVolume);
         toolbar.SetVolume(mediaPlayer.Control.GetVolume());
         toolbar.VolumeChanged -= OnVolumeChanged;
         toolbar.VolumeChanged += OnVolumeChanged;

@@ -11,7 +11,7 @@ using UnityEngine;
 
 public class CircularFloatingNavigation : FloatingNavigationBase
 {
-    protected override Vector2 Size => (int)NavigationLevel == 0 ? new Vector2(innerRadius, innerRadius) : new Vector2(outerRadius * 2, outerRadius * 2);
+    protected override Vector2 Size => NavigationLevel == NavigationLevel.Closed ? new Vector2(innerRadius, innerRadius) : new Vector2(outerRadius * 2, outerRadius * 2);
     protected override Vector2 Position
     {
         get => _rectTransform.anchoredPosition;
