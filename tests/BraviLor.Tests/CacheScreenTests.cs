@@ -12,7 +12,7 @@ using Xunit;
 
 namespace BraviLor.Tests
 {
-    // Jobs 1-5: the cache screen's start, through CacheCanvasViewModel as ServiceLocator and IoC build it.
+    // The cache screen's start, through CacheCanvasViewModel as ServiceLocator and IoC build it.
     public class CacheScreenTests
     {
         private static (bool ok, List<string> messages, CacheCanvasViewModel vm) Start()

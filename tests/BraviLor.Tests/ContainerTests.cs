@@ -15,7 +15,7 @@ using Touch = BraviLor.Player.Touch;
 
 namespace BraviLor.Tests
 {
-    // Jobs 9-13 on development 1 in the player's scene: image, video, gallery and web containers, the container window, and their rules.
+    // The image, video, gallery and web containers, the container window, and their rules, on development 1 in the player's scene.
     public class ContainerTests
     {
         private static SceneObjects Wall() => World.WallMode();

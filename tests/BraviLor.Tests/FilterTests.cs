@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BraviLor.Tests
 {
-    // Job 16: the plot filter over development 1's plots (prices 0 to 430,000, 1 to 4 bedrooms, statuses 1-5, 5 Hidden).
+    // The plot filter over development 1's plots (prices 0 to 430,000, 1 to 4 bedrooms, statuses 1-5, 5 Hidden).
     public class FilterTests
     {
         private static FilterViewModel StartedFilter()

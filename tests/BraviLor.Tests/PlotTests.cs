@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 
 namespace BraviLor.Tests
 {
-    // Jobs 14, 15 and 21: the availability list, the plot detail and the font tester, on development 1's plots 1-8 (ids 11-18).
+    // The availability list, the plot detail and the font tester, on development 1's plots 1-8 (ids 11-18).
     public class PlotTests
     {
         private const string Sep = "<alpha=#66> / <alpha=#FF>";

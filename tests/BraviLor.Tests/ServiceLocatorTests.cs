@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BraviLor.Tests
 {
-    // The join every job rests on: ServiceLocator registers the app's types and IoC builds them from the app's own classes.
+    // The join the whole app rests on: ServiceLocator registers the app's types and IoC builds them from the app's own classes.
     public class ServiceLocatorTests
     {
         [Fact]

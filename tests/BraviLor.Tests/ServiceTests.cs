@@ -4,7 +4,7 @@ using Xunit;
 
 namespace BraviLor.Tests
 {
-    // Jobs 17-19: the customer, favourites and e-mail services against the API replacement's state.
+    // The customer, favourites and e-mail services against the API replacement's state.
     public class ServiceTests
     {
         private static string NewEmail() => $"buyer{Guid.NewGuid():N}@example.com";

@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 
 namespace BraviLor.Tests
 {
-    // Jobs 6-8 and 20: the wall mode screen and both navigation menus as the player starts them, and the rules they rest on.
+    // The wall mode screen and both navigation menus as the player starts them, and the rules they rest on.
     public class WallModeTests
     {
         private static NavigationItem Item(string name) => new() { Name = name, Type = NavigationItemType.RoomPlanner, SubNodes = new() };
