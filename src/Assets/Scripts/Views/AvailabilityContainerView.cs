@@ -138,9 +138,9 @@ namespace BraviLor.Scripts.Views
             LoadPlots();
         }
 
-        private void OnSelected(PlotListingPropertyType obj)
+        private void OnSelected(PlotListingPropertyType propertyType)
         {
-            switch (obj)
+            switch (propertyType)
             {
                 case PlotListingPropertyType.Area:
                     Plots = Plots.OrderBy(x => float.TryParse(x.Type.Area, NumberStyles.Float, CultureInfo.InvariantCulture, out var area) ? area : 0).ToList();

@@ -63,18 +63,18 @@ namespace BraviLor.Scripts.Utilities.LeanTouchHelpers
         {
 	        var groupGesturesByHandlers = GroupGesturesByHandlers(fingers);
             
-	        foreach (var (key, value) in groupGesturesByHandlers)
+	        foreach (var (handler, handlerFingers) in groupGesturesByHandlers)
 	        {
-		        if (value.Count < 2)
+		        if (handlerFingers.Count < 2)
 		        {
-			        var finger = value[0];
+			        var finger = handlerFingers[0];
 			        var state = GetFingerState(finger);
 			        finger.TriggeredHandler?.OnFingerUpdate(finger, state);
 		        }
 		        else
 		        {
-			        var state = GetGestureState(value);
-			        key.OnGestureUpdate(value, state);
+			        var state = GetGestureState(handlerFingers);
+			        handler.OnGestureUpdate(handlerFingers, state);
 		        }
 	        }
         }

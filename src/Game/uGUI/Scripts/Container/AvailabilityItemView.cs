@@ -127,19 +127,19 @@ public class AvailabilityItemView : EnhancedScrollerCellView, IPointerClickHandl
         return _columns[type];
     }
 
-    private static void OnDestroyColumn(TextMeshProUGUI obj)
+    private static void OnDestroyColumn(TextMeshProUGUI column)
     {
-        Destroy(obj.gameObject);
+        Destroy(column.gameObject);
     }
 
-    private static void OnReleaseColumn(TextMeshProUGUI obj)
+    private static void OnReleaseColumn(TextMeshProUGUI column)
     {
-        obj.gameObject.SetActive(false);
+        column.gameObject.SetActive(false);
     }
 
-    private static void OnGetColumn(TextMeshProUGUI obj)
+    private static void OnGetColumn(TextMeshProUGUI column)
     {
-        obj.gameObject.SetActive(true);
+        column.gameObject.SetActive(true);
     }
 
     private TextMeshProUGUI CreateColumn()

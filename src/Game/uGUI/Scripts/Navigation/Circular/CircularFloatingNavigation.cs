@@ -123,9 +123,9 @@ public class CircularFloatingNavigation : FloatingNavigationBase
 
     }
 
-    private void OnFingerTap(LeanFinger obj)
+    private void OnFingerTap(LeanFinger finger)
     {
-        SelectPie(obj.ScreenPosition);
+        SelectPie(finger.ScreenPosition);
     }
     
     public override async UniTask ShowMenu()
